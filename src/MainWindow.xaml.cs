@@ -14,7 +14,6 @@ using System.Windows.Navigation;
 using InventoryPlus.ViewModel;
 using ModelBase.Bases;
 using System.Threading;
-using Microsoft.Windows.Shell;
 using System.Windows.Forms;
 using System.Reflection;
 

@@ -36,7 +36,7 @@ namespace InventoryPlus.Helpers
         /// </summary>
         /// <param name="selectedItem"></param>
         /// <returns>List of Stock_List</returns>
-        public static List<Stock_List> getStockByBatch(Items selectedItem, List<Sales_invoice> selectedSalesItems)
+        public static List<Stock_List> getStockByBatch(Items selectedItem, List<Sales_invoice> selectedSalesItems = null)
         {
             List<Stock_List> stockItems = new List<Stock_List>();
 

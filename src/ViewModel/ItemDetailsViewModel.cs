@@ -144,11 +144,11 @@ namespace InventoryPlus.ViewModel
                 if (_ItemGroup != null)
                 {
                     var conn = DBHelper.Instance.DbConnection;
-                    if (_ItemGroup.stock_type == (int)Library.Utility.ItemGroupForecastId.Batchwise)
+                    if (_ItemGroup.stock_type == (int)Library.Utility.StockType.Batch)
                     {                        
                         BatchWiseStock = new ObservableCollection<Purchase_invoice>(conn.GetList<Purchase_invoice>(new { Item_Id = SelectedItem.Id, type = "O" }).ToList());
                     }
-                    if (_ItemGroup.stock_type == (int)Library.Utility.ItemGroupForecastId.NonBatchwise)
+                    if (_ItemGroup.stock_type == (int)Library.Utility.StockType.Quantity)
                     {
                         var queryResult = conn.Query<decimal?>("select sum(qty) from Purchase_invoice where Item_Id = @Item_Id and type=@type",
                             new { Item_Id = SelectedItem.Id, type = "O" }).ToArray();
@@ -182,7 +182,7 @@ namespace InventoryPlus.ViewModel
                         var _ItemGroup = ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == SelectedItem.gpname.ToUpper().Trim()).FirstOrDefault();
                         if (_ItemGroup != null)
                         {
-                            if (_ItemGroup.stock_type == (int)Library.Utility.ItemGroupForecastId.Batchwise)
+                            if (_ItemGroup.stock_type == (int)Library.Utility.StockType.Batch)
                             {
                                 BatchWiseStock.ToList().ForEach(s => { s.Item_Id = SelectedItem.Id; s.type = "O"; });
                                 var lstbatch = BatchWiseStock.Where(s => s.qty != null && s.batch_no != null).Where(s => s.qty > 0 && s.qty != null && s.batch_no.Length > 0);
@@ -227,13 +227,13 @@ namespace InventoryPlus.ViewModel
                     {
                         _SelectedItem.modifiedBy = Utility.Instance.Identity.Id;
                         _SelectedItem.modifiedOn = DateTime.Now;
-                        conn.Update(SelectedItem);
+                        SimpleCRUD.Update(conn, SelectedItem);
 
                         var _ItemGroup = ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == SelectedItem.gpname.ToUpper().Trim()).FirstOrDefault();
                         if (_ItemGroup != null)
                         {
                             var oldBatchStockcoll = new ObservableCollection<Purchase_invoice>();
-                            if (_ItemGroup.stock_type == (int)Library.Utility.ItemGroupForecastId.Batchwise)
+                            if (_ItemGroup.stock_type == (int)Library.Utility.StockType.Batch)
                             {
                                 // Fetch old Batch stocks
                                 oldBatchStockcoll = new ObservableCollection<Purchase_invoice>(conn.GetList<Purchase_invoice>(new {Item_Id = SelectedItem.Id,type="O"}).ToList());
@@ -241,7 +241,7 @@ namespace InventoryPlus.ViewModel
 
                             conn.Execute("delete from Purchase_invoice where Item_Id=@Item_Id and type='O'", new{Item_Id = SelectedItem.Id});
 
-                            if (_ItemGroup.stock_type == (int)Library.Utility.ItemGroupForecastId.Batchwise)
+                            if (_ItemGroup.stock_type == (int)Library.Utility.StockType.Batch)
                             {
 
                                 BatchWiseStock.ToList().ForEach(s => { s.Item_Id = SelectedItem.Id; s.type = "O"; s.bill_no = s.bill_no == null ? "" : s.bill_no.ToUpper(); });

@@ -5,10 +5,10 @@ using GalaSoft.MvvmLight;
 using Business.Entities.Entities;
 using InventoryPlus.DataSet;
 using Common.Utilities;
-using InventoryPlus.Library.Utility;
+using static InventoryPlus.Library.Utility;
 using Dapper;
 using System.Data.SQLite;
-using InventoryPlus.Library.UICommand;
+using InventoryPlus.Library;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
 
@@ -267,7 +267,7 @@ namespace InventoryPlus.ViewModel
                 {
                     try
                     {
-                        Connection.Update(_SelectedGroupItem);
+                        SimpleCRUD.Update(Connection, _SelectedGroupItem);
                         transaction.Commit();
                     }
                     catch (Exception)
@@ -327,7 +327,7 @@ namespace InventoryPlus.ViewModel
                 {
                     try
                     {
-                        Connection.Update(_SelectedUnitItem);
+                        SimpleCRUD.Update(Connection, _SelectedUnitItem);
                         transaction.Commit();
                         onLoadUnitType();
                     }

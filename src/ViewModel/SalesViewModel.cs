@@ -5,7 +5,6 @@ using DSoft;
 using InventoryPlus.DataSet;
 using InventoryPlus.Helpers;
 using InventoryPlus.Library;
-using InventoryPlus.Model;
 using GalaSoft.MvvmLight;
 using Microsoft.Reporting.WinForms;
 using System;

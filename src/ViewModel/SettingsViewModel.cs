@@ -107,7 +107,7 @@ namespace InventoryPlus.ViewModel
             {
                 try
                 {
-                    con.Update(Company);
+                    SimpleCRUD.Update(con, Company);
                     tran.Commit();
                 }
                 catch (Exception)
@@ -125,7 +125,7 @@ namespace InventoryPlus.ViewModel
             {
                 try
                 {
-                    con.Update(Defaults);
+                    SimpleCRUD.Update(con, Defaults);
                     tran.Commit();
                 }
                 catch (Exception)
@@ -142,7 +142,7 @@ namespace InventoryPlus.ViewModel
             {
                 try
                 {
-                    con.Update(BackupDetails);
+                    SimpleCRUD.Update(con, BackupDetails);
                     tran.Commit();
                 }
                 catch (Exception)
@@ -420,7 +420,7 @@ namespace InventoryPlus.ViewModel
                 {
                     _SelectedItem.modifiedBy = Library.Utility.Instance.Identity.Id;
                     _SelectedItem.modifiedOn = DateTime.Now;
-                    con.Update(_SelectedItem);
+                    SimpleCRUD.Update(con, _SelectedItem);
 
                     con.Query("DELETE FROM [UsersRole] WHERE UsersId=@ID", new { ID = SelectedItem.Id });
                     List<UsersRole> UserRole = new List<UsersRole>(RoleColl.Where(s => s.IsSelected));

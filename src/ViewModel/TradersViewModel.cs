@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using Business.Entities.Entities;
-using InventoryPlus.Library.Utility;
+using static InventoryPlus.Library.Utility;
 using Dapper;
-using InventoryPlus.Library.UICommand;
+using InventoryPlus.Library;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Controls;
@@ -100,7 +100,7 @@ namespace InventoryPlus.ViewModel
         public void onLoad()
         {
             var Connection = DBHelper.Instance.DbConnection;
-                if (UserType == UserTypes.Creditor)
+                if (UserType == UserTypes.Trader)
                     TranderColl = Connection.GetList<Heads>(new { Group_Id = Utility.Instance.TradeCreditor }).OrderBy(s => s.name).ToList();
                 else if (UserType == UserTypes.Customer)
                     TranderColl = Connection.GetList<Heads>(new { Group_Id = Utility.Instance.TradeDebtor }).OrderBy(s => s.name).ToList();
@@ -154,7 +154,7 @@ namespace InventoryPlus.ViewModel
                         {
                             _SelectedItem.modifiedBy = Utility.Instance.Identity.Id;
                             _SelectedItem.modifiedOn = DateTime.Now;
-                            Connection.Update(_SelectedItem);
+                            SimpleCRUD.Update(Connection, _SelectedItem);
                             transaction.Commit();
                             onLoad();
                         }

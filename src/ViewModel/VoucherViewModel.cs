@@ -16,7 +16,6 @@ using System.Windows;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using InventoryPlus.Reporting;
 
 namespace InventoryPlus.ViewModel
 {

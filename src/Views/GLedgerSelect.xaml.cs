@@ -14,7 +14,6 @@ using C1.WPF.DataGrid;
 using System.Windows.Threading;
 using InventoryPlus.Library;
 using InventoryPlus.Reports;
-using RDLCPrinter;
 
 namespace InventoryPlus.Views
 {

@@ -15,7 +15,6 @@ namespace InventoryPlus.Views
     using Helpers = InventoryPlus.Helpers;
     using System.Windows.Markup;
     using C1.WPF.DataGrid;
-    using C1.WPF.DataGrid.Editors;
     using InventoryPlus.DataSet;
     using System.Collections.Generic;
     using AutoComplete.core;

@@ -47,7 +47,7 @@ namespace InventoryPlus.Views
             {
                 Vm.onLoad();
 
-                if (UserType == Utility.UserTypes.Supplier)
+                if (UserType == Utility.UserTypes.Trader)
                 {
                     this.Title = LocalResources.TitleResources.Suppliers_Detail;
                     grpDetails.Header = LocalResources.LabelResources.Supplier_Details;
@@ -89,7 +89,7 @@ namespace InventoryPlus.Views
         /// </summary>
         private void RefreshScreen()
         {
-            if (Vm.UserType == Utility.UserTypes.Supplier)
+            if (Vm.UserType == Utility.UserTypes.Trader)
             {
                 Vm.SelectedItem = new Business.Entities.Entities.Heads()
                 {

@@ -10,7 +10,6 @@ using System.Windows.Media.Animation;
 using Microsoft.Reporting.WinForms;
 using System.Globalization;
 using System.Reflection;
-using C1.WPF.Excel;
 using C1.WPF;
 using InventoryPlus.ViewModel;
 using InventoryPlus.Views.Sales;

@@ -1,6 +1,5 @@
 using System.Windows;
 using Business.Entities.Entities;
-using C1.WPF.Excel;
 using Microsoft.Reporting.WinForms;
 using LocalResources;
 using System.Windows.Media.Animation;

@@ -1,0 +1,5 @@
+// Stand-in for ComponentOne C1.WPF.4, written from InventoryPlus's callers: maps the C1.WPF namespace to the
+// XML namespace that the program's XAML uses for ComponentOne controls.
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.componentone.com/winfx/2006/xaml", "C1.WPF")]
