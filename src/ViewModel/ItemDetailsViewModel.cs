@@ -164,6 +164,14 @@ namespace InventoryPlus.ViewModel
             purchase = conn.Query<long>("select count(*) from Purchase_invoice where Item_Id=@Item_Id and type!='O'", new { Item_Id = SelectedItem.Id }).ToArray()[0];
             sales = conn.Query<long>("select count(*) from Sales_invoice where Item_Id=@Item_Id", new { Item_Id = SelectedItem.Id }).ToArray()[0];
         }
+        /// <summary>
+        /// The save types that Save takes.
+        /// </summary>
+        public static class DBOperation
+        {
+            public const int Create = 1, Edit = 2, Delete = 3;
+        }
+
         public void Save(int saveType)
         {
 

@@ -238,6 +238,14 @@ namespace InventoryPlus.ViewModel
             IsDeleteBtnEnable = false;
         }
 
+        /// <summary>
+        /// The save types that Save takes.
+        /// </summary>
+        public static class DBOperation
+        {
+            public const int Create = 1, Edit = 2, Delete = 3;
+        }
+
         public void SaveGroup(int saveType)
         {
             //Save

@@ -13,7 +13,6 @@ using InventoryPlus.ViewModel;
 using C1.WPF.DataGrid;
 using System.Windows.Threading;
 using InventoryPlus.Library;
-using InventoryPlus.Reports;
 
 namespace InventoryPlus.Views
 {

@@ -675,7 +675,7 @@ namespace InventoryPlus.Views
 
         }
 
-        private void grdSales_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        private void grdSales_BeginningEdit(object sender, C1.WPF.DataGrid.DataGridBeginningEditEventArgs e)
         {
             var row=e.Row.DataItem as Sales_invoice;
             if (row.IsNewEntry == false)

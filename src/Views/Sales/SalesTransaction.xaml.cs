@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Business.Entities.Entities;
 using C1.WPF.DataGrid;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using GalaSoft.MvvmLight.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using Business.Entities.SearchCriteria;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using C1.WPF.DataGrid;
 using InventoryPlus.DataSet;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using InventoryPlus.Library;
 using System.IO;
 using InventoryPlus.Views;
@@ -287,6 +287,7 @@ namespace InventoryPlus
 
         private void lstRecentCompanies_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (lstRecentCompanies.SelectedValue == null) return; // cleared when the list is replaced
             Vm.RecentCompanniesColl.ToList().ForEach(s => s.IsDefaultCompany = false);
             var RecentCompanny = Vm.RecentCompanniesColl.Where(s => s.Path == lstRecentCompanies.SelectedValue.ToString()).FirstOrDefault();
             if (RecentCompanny != null && System.IO.File.Exists(RecentCompanny.Path))
