@@ -247,7 +247,7 @@ namespace InventoryPlus.Views
 
                 var HeadsOB = new List<Business.Entities.Entities.cashbook>();
                 
-                var incrementValue = Math.Round(Convert.ToDouble(ss.Count() / 3000), 1);
+                var incrementValue = Math.Round(Convert.ToDouble(ss.Count() / 3000.0), 1);
                 
                 var IncremrntPos = 0.0;
                 
@@ -270,7 +270,7 @@ namespace InventoryPlus.Views
 
                 if (HeadsOB.Count > 0)
                 {
-                    incrementValue = Math.Round(Convert.ToDouble(HeadsOB.Count() / 1000), 1);
+                    incrementValue = Math.Round(Convert.ToDouble(HeadsOB.Count() / 1000.0), 1);
                     
                     IncremrntPos = 0.0;
                     foreach (var ob in HeadsOB)
@@ -305,7 +305,7 @@ namespace InventoryPlus.Views
                 foreach (var s in bills)
                 {
                     string billNo = s.bill_no == null ? null : s.bill_no.Replace("'", "''");
-                    var xs = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Purchase_invoice>("where bill_no='" + billNo + "' and date(bill_dt) = date('" + s.bill_dt.Value.ConvertToDbStringDateOnly() + "') ").FirstOrDefault();
+                    var xs = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Purchase_invoice>("where Item_Id=" + s.Item_Id + " and bill_no='" + billNo + "' and date(bill_dt) = date('" + s.bill_dt.Value.ConvertToDbStringDateOnly() + "') ").FirstOrDefault();
                     if (xs != null)//supllier available in customer table
                     {
                         s.expire_dt = xs.expire_dt != null ? xs.expire_dt.Value : (DateTime?)null;
@@ -381,7 +381,7 @@ namespace InventoryPlus.Views
 
                 var ss = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Heads>("where Group_Id not in (5,6,42) ").ToList();
                 var HeadsOB = new List<Business.Entities.Entities.cashbook>();
-                var incrementValue = Math.Round(Convert.ToDouble(ss.Count() / 5000), 1);
+                var incrementValue = Math.Round(Convert.ToDouble(ss.Count() / 5000.0), 1);
                 var IncremrntPos = 0.0;
                 foreach (var s in ss)
                 {
@@ -389,8 +389,7 @@ namespace InventoryPlus.Views
                     UpdateCompanyProgress(IncremrntPos);
                     var cb = InventoryPlus.Helpers.ValuePlusFunc.getLedgerBalance(s);
 
-                    if (cb.balance > 0 && cb.balance != null)
-                        HeadsOB.Add(cb);
+                    HeadsOB.Add(cb);
 
                 }
                 UpdateCompanyProgress(50);
@@ -403,11 +402,11 @@ namespace InventoryPlus.Views
                 cn = InventoryPlus.DBHelper.Instance.DbConnection;
                 if (HeadsOB.Count > 0)
                 {
-                    incrementValue = Math.Round(Convert.ToDouble(HeadsOB.Count() / 4500), 1);
+                    incrementValue = Math.Round(Convert.ToDouble(HeadsOB.Count() / 4500.0), 1);
 
                     foreach (var ob in HeadsOB)
                     {
-                        ProgressBarNew.Value += incrementValue;
+                        ProgressBarUpdate.Value += incrementValue;
                         cn.Execute("update Heads set ob= @ob,obtype= @obtype where Id=@id", new { ob = ob.balance, obtype = ob.type, id = ob.Head_Id });
                     }
                 }

@@ -185,6 +185,7 @@ namespace InventoryPlus.Views
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
                     Vm.BackupDetails.backupdir = fbd.SelectedPath;
+                    Vm.RaisePropertyChanged("BackupDetails");
                 }
             }
         }
