@@ -305,7 +305,7 @@ namespace InventoryPlus.Views
                 foreach (var s in bills)
                 {
                     string billNo = s.bill_no == null ? null : s.bill_no.Replace("'", "''");
-                    var xs = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Purchase_invoice>("where Item_Id=" + s.Item_Id + " and bill_no='" + billNo + "' and date(bill_dt) = date('" + s.bill_dt.Value.ConvertToDbStringDateOnly() + "') ").FirstOrDefault();
+                    var xs = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Purchase_invoice>("where Item_Id=@Item_Id and bill_no='" + billNo + "' and date(bill_dt) = date('" + s.bill_dt.Value.ConvertToDbStringDateOnly() + "') ", new { s.Item_Id }).FirstOrDefault();
                     if (xs != null)//supllier available in customer table
                     {
                         s.expire_dt = xs.expire_dt != null ? xs.expire_dt.Value : (DateTime?)null;
