@@ -25,3 +25,5 @@ namespace Business.Entities.ViewModel { }
 namespace Business.Entities.SearchCriteria { }
 namespace Business.Entities.Entities.Views { }
 namespace Business.Repository.Repositories { }
+namespace InventoryPlus.Model { }
+namespace InventoryPlus.DataModel { }

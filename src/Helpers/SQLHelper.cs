@@ -154,7 +154,7 @@ namespace InventoryPlus.Helpers
                             "" +
 
                            " --customer sales return transaction\r\n" +
-                            " select date(bill_dt) as date, ('S. Return Bill No. '||CAST(bill_no as text)) as particular, net_amount as credit, 0 as debit,  Head_Id, CAST(bill_no as text) as vrano,'S' as vratype from sales_header where Head_Id={0} and type='C' and Head_Id in (select h.Id from Heads h inner join Heads_groups g on h.Group_Id=g.Id where g.Id<>20 and h.Id={0}) and date(bill_dt) between date('{1}') and  date('{2}')  union all" +
+                            " select date(bill_dt) as date, ('S. Return Bill No. '||CAST(bill_no as text)) as particular, net_amount as credit, 0 as debit,  Head_Id, CAST(bill_no as text) as vrano,'C' as vratype from sales_header where Head_Id={0} and type='C' and Head_Id in (select h.Id from Heads h inner join Heads_groups g on h.Group_Id=g.Id where g.Id<>20 and h.Id={0}) and date(bill_dt) between date('{1}') and  date('{2}')  union all" +
                             "" +
 
                             " --cheque and credit card paid for sale return\r\n" +

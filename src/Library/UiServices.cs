@@ -3,10 +3,16 @@
  * dispatcher is busy, and the export of a grid to an Excel workbook.
  */
 using System;
+using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
+using System.Windows;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
+using ClosedXML.Excel;
 
 namespace InventoryPlus
 {
@@ -56,6 +62,36 @@ namespace InventoryPlus
                 Mouse.OverrideCursor = null;
                 ((DispatcherTimer)sender).Stop();
             }, Dispatcher.CurrentDispatcher);
+        }
+
+        /// <summary>
+        /// Writes the grid's shown columns (headers in the first row) and its rows to an Excel workbook
+        /// at a path the user picks; the title names the sheet and the proposed file.
+        /// </summary>
+        public static void ExportDataGridToExcel(C1.WPF.DataGrid.C1DataGrid grid, string title)
+        {
+            string name = Regex.Replace(title, @"[\\/:*?""<>|\[\]]", "-");
+            var dlg = new Microsoft.Win32.SaveFileDialog { FileName = name, DefaultExt = ".xlsx", Filter = "Excel Workbook (*.xlsx)|*.xlsx" };
+            if (dlg.ShowDialog() != true)
+                return;
+            var columns = grid.Columns.Where(c => c.Visibility == Visibility.Visible && c.Binding is Binding).ToList();
+            using (var workbook = new XLWorkbook())
+            {
+                var sheet = workbook.Worksheets.Add(name.Length > 31 ? name.Substring(0, 31) : name);
+                for (int c = 0; c < columns.Count; c++)
+                    sheet.Cell(1, c + 1).Value = Convert.ToString(columns[c].Header);
+                int row = 2;
+                foreach (object item in grid.ItemsSource ?? new object[0])
+                {
+                    for (int c = 0; c < columns.Count; c++)
+                    {
+                        var property = TypeDescriptor.GetProperties(item)[((Binding)columns[c].Binding).Path.Path];
+                        sheet.Cell(row, c + 1).Value = XLCellValue.FromObject(property == null ? null : property.GetValue(item));
+                    }
+                    row++;
+                }
+                workbook.SaveAs(dlg.FileName);
+            }
         }
     }
 }

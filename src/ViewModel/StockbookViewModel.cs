@@ -190,7 +190,7 @@ namespace InventoryPlus.ViewModel
                                 item_stock.Item_Details = new List<Stock_List>() { getStockListFromItem(itm) };
                             }
                         }
-                        Items_StockReportsColl.Add(item_stock);
+                        lock (Items_StockReportsColl) Items_StockReportsColl.Add(item_stock);
                         item_stock = null;
                     }
 
@@ -280,7 +280,7 @@ namespace InventoryPlus.ViewModel
             }
             else if (ReportType == "P" || ReportType == "R")
             {
-                InvoiceColl = DBHelper.Instance.DbConnection.Query<Sales_invoice>("select 0 as bill_no, bill_no as purchase_no, date(bill_dt) as bill_dt, batch_no, batch_dt,qty, rate, (qty*rate) as totalAmount, type, (select name from Items where Id=pi.Item_Id limit 1) as Item_Name from  Purchase_invoice pi where " + string.Format(condition, "")).ToList();
+                InvoiceColl = DBHelper.Instance.DbConnection.Query<Sales_invoice>("select Item_Id,0 as bill_no, bill_no as purchase_no, date(bill_dt) as bill_dt, batch_no, batch_dt,qty, rate, (qty*rate) as totalAmount, type, (select name from Items where Id=pi.Item_Id limit 1) as Item_Name from  Purchase_invoice pi where " + string.Format(condition, "")).ToList();
             }
             else if (ReportType == "S" || ReportType == "C")
             {

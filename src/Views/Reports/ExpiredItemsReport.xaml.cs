@@ -29,6 +29,8 @@ namespace InventoryPlus.Views.Reports
         {
             this.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag);
             this.cmbItems.SelectedIndex = 0;
+            this.txtFromDate.DateTime = new DateTime(Utility.Instance.LoginDate.Year, Utility.Instance.LoginDate.Month, 1);
+            this.txtToDate.DateTime = Utility.Instance.LoginDate;
             this.txtFromDate.MinDate = Utility.Instance.FyearStart;
             this.txtFromDate.MaxDate = Utility.Instance.FyearEnd;
             this.txtToDate.MaxDate = Utility.Instance.FyearEnd;

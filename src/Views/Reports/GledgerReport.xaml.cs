@@ -289,7 +289,7 @@ namespace InventoryPlus.Views.Reports
                         purchase.Vm.SelectedPurchaseHeader.type = type;
                         purchase.Vm.SelectedPurchaseHeader.bill_no = SelectedItem.vrano;
                         purchase.txtInvDate.DateTime = SelectedItem.date.Value.Date;
-                        purchase.Vm.PurchaseType = SelectedItem.type;
+                        purchase.Vm.PurchaseType = type;
                         purchase.txtInvNo.Focus();
                         purchase.LoadPurchase();
                     };

@@ -183,23 +183,24 @@ namespace InventoryPlus.Views.Reports
                     Purchase p = new Purchase();
                     p.Loaded += (o, ea) =>
                     {
-                        if (item.type == LabelResources.Purchase)
+                        var type = item.type;
+                        if (type == LabelResources.Purchase)
                         {
-                            item.type = Library.Utility.Instance.PurchaseType;
+                            type = Library.Utility.Instance.PurchaseType;
                             p.rbtnPurchase.IsChecked = true;
                         }
-                        if (item.type == LabelResources.Purchase_Return)
+                        if (type == LabelResources.Purchase_Return)
                         {
-                            item.type = Library.Utility.Instance.PurchaseReturnType;
+                            type = Library.Utility.Instance.PurchaseReturnType;
                             p.rbtnPurchaseReturn.IsChecked = true;
                         }
                         var HeaderId=Vm.getHeadFromPurchase(item.purchase_no, item.bill_dt.Value, item.Item_Id, item.qty);
                         p.Vm.SelectedTrader = p.Vm.TranderColl.Where(s => s.Id == HeaderId).FirstOrDefault();
                         p.Vm.SelectedPurchaseHeader.bill_dt = item.bill_dt.Value.Date;
-                        p.Vm.SelectedPurchaseHeader.type = item.type;
+                        p.Vm.SelectedPurchaseHeader.type = type;
                         p.Vm.SelectedPurchaseHeader.bill_no = item.purchase_no;
                         p.txtInvDate.DateTime = item.bill_dt.Value.Date;
-                        p.Vm.PurchaseType = item.type;
+                        p.Vm.PurchaseType = type;
                         p.LoadPurchase();
                         p.txtRefNo.Focus();
                     };
@@ -210,17 +211,18 @@ namespace InventoryPlus.Views.Reports
                     SalesEntry s = new SalesEntry();
                     s.Loaded += (o, ea) =>
                     {
-                        if (item.type == LabelResources.Sales)
+                        var type = item.type;
+                        if (type == LabelResources.Sales)
                         {
-                            item.type = "S";
+                            type = "S";
                             s.Vm.SalesType = Library.Utility.Instance.SaleType;
                         }
-                        if (item.type == LabelResources.Sales_Return)
+                        if (type == LabelResources.Sales_Return)
                         {
-                            item.type = "C";
+                            type = "C";
                             s.Vm.SalesType = Library.Utility.Instance.SaleReturnType;
                         }
-                        s.Vm.FindSale(item.bill_no, item.bill_dt.Value, item.type);
+                        s.Vm.FindSale(item.bill_no, item.bill_dt.Value, type);
                     };
                     s.IsPopupWindow = true;
                     SalesDlg Vw = new SalesDlg

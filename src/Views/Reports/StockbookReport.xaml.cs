@@ -70,7 +70,7 @@ namespace InventoryPlus.Views.Reports
                 grdStockBook.GroupBy(grdStockBook.Columns["Item"]);
                 grdStockBook.SortBy(grdStockBook.Columns["fromDate"],C1.WPF.DataGrid.DataGridSortDirection.Ascending);
                 grdStockBook.Columns[0].Visibility = Visibility.Visible;
-                grdStockBook.Columns[2].Visibility = Visibility.Collapsed;
+                grdStockBook.Columns[2].Visibility = Visibility.Visible;
             }
             C1.WPF.DataGrid.DataGridColumn gridColumn = this.grdStockBook.Columns["qty_Purchase"];
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
