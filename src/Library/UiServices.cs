@@ -55,6 +55,12 @@ namespace InventoryPlus
             if (IsBusy)
                 return;
             IsBusy = true;
+            ShowWaitCursor();
+        }
+
+        // Apart from SetBusyState, so that code which finds the cursor already shown runs without WPF (the tests).
+        private static void ShowWaitCursor()
+        {
             Mouse.OverrideCursor = Cursors.Wait;
             new DispatcherTimer(TimeSpan.FromSeconds(0), DispatcherPriority.ApplicationIdle, (sender, e) =>
             {
