@@ -105,7 +105,7 @@ namespace InventoryPlus.ViewModel
                 else if (UserType == UserTypes.Customer)
                     TranderColl = Connection.GetList<Heads>(new { Group_Id = Utility.Instance.TradeDebtor }).OrderBy(s => s.name).ToList();
                 else if (UserType == UserTypes.Case_In_Hand)
-                    TranderColl = Connection.GetList<Heads>(new { sub_group_id = Utility.Instance.CashAccount }).OrderBy(s => s.name).ToList();
+                    TranderColl = Connection.GetList<Heads>(new { Group_Id = Utility.Instance.CashAccount }).OrderBy(s => s.name).ToList();
             isDeleteBtnEnable = false;
         }
 

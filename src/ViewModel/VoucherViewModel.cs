@@ -161,6 +161,7 @@ namespace InventoryPlus.ViewModel
                                 new { vrano = Number, vratype = type.Trim() }).ToArray()[0];
             if (exist > 0)
             {
+                Header.vrano = Number.ToString();
                 if (type == "R" || type == "P")
                 {
                     Voucher = new ObservableCollection<cashbook>(conn.GetList<cashbook>(new { vrano = Number, vratype = type.Trim() }));
@@ -310,8 +311,6 @@ namespace InventoryPlus.ViewModel
                         conn.Insert(item);
                     }
                     dbTransaction.Commit();
-                    Print(type);
-                    onLoad(type);
                 }
                 catch (Exception ex)
                 {
@@ -322,6 +321,8 @@ namespace InventoryPlus.ViewModel
                 {
                     if (dbTransaction != null) dbTransaction.Dispose();
                 }
+                Print(type);
+                onLoad(type);
             }
             if (type == "J")
             {
@@ -358,8 +359,6 @@ namespace InventoryPlus.ViewModel
                         conn.Query("UPDATE [defaults] SET adjno = @newVrano ", new { newVrano = Convert.ToInt32(Header.vrano) + 1 }, null, true, null, null);
                     }
                     dbTransaction.Commit();
-                    Print(type);
-                    onLoad(type);
                 }
                 catch (Exception ex)
                 {
@@ -370,6 +369,8 @@ namespace InventoryPlus.ViewModel
                 {
                     if (dbTransaction != null) dbTransaction.Dispose();
                 }
+                Print(type);
+                onLoad(type);
             }
 
         }

@@ -33,6 +33,7 @@ namespace InventoryPlus.Views
             // Applies the current culture to the window's XAML language, so bound numbers and
             // dates are formatted for that culture rather than the WPF default.
             this.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag);
+            Vm.onLoad();
             RefreshScreen();
         }
         /// <summary>

@@ -55,6 +55,7 @@ namespace InventoryPlus.Views
             cmbHeadsBy.Focus();
             CmbVHeads.ItemsSource = Vm.HeadsColl;
             CmbJHeads.ItemsSource = Vm.HeadsColl;
+            rbtnReceipt.IsChecked = true;
         }
 
         public VoucherViewModel Vm
@@ -202,6 +203,7 @@ namespace InventoryPlus.Views
             if (MessageBox.Show(MessageResources.Do_you_want_to_Save + " " + type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
             UiServices.SetBusyState();
             Vm.Save(VoucherType);
+            refreshNumber();
             cmbHeadsBy.Focus();
         }
 
@@ -221,6 +223,7 @@ namespace InventoryPlus.Views
             if (MessageBox.Show(MessageResources.Do_you_want_to_Delete + " " + type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No) return;
             UiServices.SetBusyState();
             Vm.Delete(Convert.ToInt64(txtNumber.Value), Type);
+            refreshNumber();
         }
 
         private string GetVoucherType()
@@ -250,6 +253,7 @@ namespace InventoryPlus.Views
                         return;
             UiServices.SetBusyState();
             Vm.onLoad(GetVoucherType());
+            refreshNumber();
             Vm.Header.Head_Id = 0;
             cmbHeadsBy.Focus();
         }
@@ -336,6 +340,7 @@ namespace InventoryPlus.Views
         {
             Vm.Print(GetVoucherType());
             Vm.onLoad(GetVoucherType());
+            refreshNumber();
         }
 
         private void grdVoucher_KeyDown(object sender, KeyEventArgs e)
