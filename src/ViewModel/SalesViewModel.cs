@@ -343,16 +343,17 @@ namespace InventoryPlus.ViewModel
         {
            Task task = new Task(obj =>
             {
-                CustomerColl = new List<Heads>();
+                List<Heads> customers = new List<Heads>();
                 TradersViewModel vm = new TradersViewModel();
 
                 vm.UserType = Library.Utility.UserTypes.Case_In_Hand;
                 vm.onLoad();
-                this.CustomerColl.AddRange(vm.TranderColl);
+                customers.AddRange(vm.TranderColl);
 
                 vm.UserType = Library.Utility.UserTypes.Customer;
                 vm.onLoad();
-                this.CustomerColl.AddRange(vm.TranderColl);
+                customers.AddRange(vm.TranderColl);
+                CustomerColl = customers;
 
                 if (selectCashAccountAsDefault)
                 {
@@ -480,7 +481,7 @@ namespace InventoryPlus.ViewModel
         {
             SubTotal = SalesInvoice.Sum(s => s.totalAmount);
             Tax = SalesInvoice.Sum(s => s.vat_amt ?? 0);
-            Discount = SalesInvoice.Sum(s => s.discount ?? 0);
+            Discount = SalesInvoice.Sum(s => s.qty * s.discount ?? 0);
             decimal netamt = SubTotal + Tax + (SelectedSalesHeader.bank_other_amt ?? 0);
             SelectedSalesHeader.net_amount = Math.Round(netamt,Library.Utility.Instance.DefaultSettings.netamontdecimalround, MidpointRounding.AwayFromZero);
             SelectedSalesHeader.rounded_amt = SelectedSalesHeader.net_amount - netamt;
@@ -504,9 +505,10 @@ namespace InventoryPlus.ViewModel
         public void FindSale(long BillNo, DateTime BillDt, string Type)
         {
             IsEdit = false;
-            SelectedSalesHeader = SimpleCRUD.GetList<Sales_header>(DBHelper.Instance.DbConnection, "where bill_no=" + BillNo.ToString() + " and date(bill_dt)=date('" + BillDt.ConvertToDbStringDateOnly() + "') and type='" + SqlText(Type) + "'").FirstOrDefault();
+            var header = SimpleCRUD.GetList<Sales_header>(DBHelper.Instance.DbConnection, "where bill_no=" + BillNo.ToString() + " and date(bill_dt)=date('" + BillDt.ConvertToDbStringDateOnly() + "') and type='" + SqlText(Type) + "'").FirstOrDefault();
+            SelectedSalesHeader = header;
 
-            if (this.SelectedSalesHeader != null)
+            if (header != null)
             {
                 IsEdit = true;
                 var address = SimpleCRUD.GetList<Sales_address>(DBHelper.Instance.DbConnection, "where bill_no=" + BillNo.ToString() + " and date(bill_dt)=date('" + BillDt.ConvertToDbStringDateOnly() + "') and type='" + SqlText(Type) + "'").ToList().FirstOrDefault();
@@ -628,14 +630,14 @@ namespace InventoryPlus.ViewModel
                     try
                     {
                         newID = dbConnection.ExecuteScalar<long>(sb.ToString());
+                        if (!IsEdit)
+                        {
+                            SelectedSalesHeader.bill_no = newID;
+                        }
+                        newID = SelectedSalesHeader.bill_no;
 
                         if (SelectedSalesHeader.cheque_amt > 0 || SelectedSalesHeader.creditcard_amt > 0)
                         {
-                            if (!IsEdit)
-                            {
-                                SelectedSalesHeader.bill_no = newID;
-                            }
-
                             sb = new StringBuilder();
                             sb = BuildSqlForCashbook(sb);
 
@@ -740,7 +742,7 @@ namespace InventoryPlus.ViewModel
                 billNo = SelectedSalesHeader.bill_no.ToString();
             }
 
-            build.AppendLine("insert into Sales_header (bill_no, bill_dt, ref_no, Head_Id, cheque_amt, cash_amt, bank_other_amt, creditcard_amt, rounded_amt, net_amount, type, modifiedBy,modifiedOn) values (" + billNo + " ,'" + BillDate_Time + "', '" + SqlText(SelectedSalesHeader.ref_no) + "', " + SelectedSalesHeader.Head_Id.ToString() + ", " + (SelectedSalesHeader.cheque_amt.ToString() ?? "0") + ", " + (SelectedSalesHeader.cash_amt.ToString() ?? "0") + ", " + (SelectedSalesHeader.bank_other_amt.HasValue ? SelectedSalesHeader.bank_other_amt.Value.ToString() : "0") + ", " + (SelectedSalesHeader.creditcard_amt.ToString() ?? "0") + ", " + (SelectedSalesHeader.rounded_amt.ToString() ?? "0") + ", " + SelectedSalesHeader.net_amount.ToString() + ", '" + SelectedSalesHeader.type + "', " + Library.Utility.Instance.Identity.Id.ToString() + ", datetime('" + DateTime.Now.ConvertToDbString() + "') );");
+            build.AppendLine("insert into Sales_header (bill_no, bill_dt, ref_no, Head_Id, cheque_amt, cash_amt, bank_other_amt, creditcard_amt, rounded_amt, net_amount, type, modifiedBy,modifiedOn) values (" + billNo + " ,'" + BillDate_Time + "', '" + SqlText(SelectedSalesHeader.ref_no) + "', " + SelectedSalesHeader.Head_Id.ToString() + ", " + (SelectedSalesHeader.cheque_amt ?? 0).ToString() + ", " + (SelectedSalesHeader.cash_amt ?? 0).ToString() + ", " + (SelectedSalesHeader.bank_other_amt.HasValue ? SelectedSalesHeader.bank_other_amt.Value.ToString() : "0") + ", " + (SelectedSalesHeader.creditcard_amt ?? 0).ToString() + ", " + (SelectedSalesHeader.rounded_amt ?? 0).ToString() + ", " + SelectedSalesHeader.net_amount.ToString() + ", '" + SelectedSalesHeader.type + "', " + Library.Utility.Instance.Identity.Id.ToString() + ", datetime('" + DateTime.Now.ConvertToDbString() + "') );");
 
             if (IsCustomerAddressChangedVerify(SelectedCustomer))
             {
@@ -749,7 +751,7 @@ namespace InventoryPlus.ViewModel
 
             foreach (Sales_invoice sv in SalesInvoice)
             {
-                build.AppendLine("insert into Sales_invoice (Item_Id, bill_no, bill_dt, mrp, qty, rate, type, batch_no, batch_dt, vat_per, vat_amt, discount, purchase_no, purchase_dt) values (" + sv.Item_Id.ToString() + ", " + billNo + ", '" + BillDate_Time + "', " + sv.mrp.ToString() + ", " + sv.qty.ToString() + ", " + sv.rate.ToString() + ",'" + SelectedSalesHeader.type + "', '" + (sv.batch_no == null ? "" : SqlText(sv.batch_no)) + "', date('" + (!sv.batch_dt.HasValue ? "" : sv.batch_dt.Value.ToString("yyyy-MM-dd")) + "'), " + (!sv.vat_per.HasValue ? "0" : sv.vat_per.ToString()) + "," + (!sv.vat_amt.HasValue ? "0" : sv.vat_amt.ToString()) + ", " + (!sv.discount.HasValue ? "0" : sv.discount.ToString()) + ", '" + (sv.purchase_no == null ? "" : SqlText(sv.purchase_no)) + "', date('" + (!sv.purchase_dt.HasValue ? "" : sv.purchase_dt.Value.ToString("yyyy-MM-dd")) + "') );");
+                build.AppendLine("insert into Sales_invoice (Item_Id, bill_no, bill_dt, mrp, qty, rate, type, batch_no, batch_dt, vat_per, vat_amt, discount, purchase_no, purchase_dt) values (" + sv.Item_Id.ToString() + ", " + billNo + ", '" + BillDate_Time + "', " + (!sv.mrp.HasValue ? "null" : sv.mrp.ToString()) + ", " + sv.qty.ToString() + ", " + sv.rate.ToString() + ",'" + SelectedSalesHeader.type + "', '" + (sv.batch_no == null ? "" : SqlText(sv.batch_no)) + "', date('" + (!sv.batch_dt.HasValue ? "" : sv.batch_dt.Value.ToString("yyyy-MM-dd")) + "'), " + (!sv.vat_per.HasValue ? "0" : sv.vat_per.ToString()) + "," + (!sv.vat_amt.HasValue ? "0" : sv.vat_amt.ToString()) + ", " + (!sv.discount.HasValue ? "0" : sv.discount.ToString()) + ", '" + (sv.purchase_no == null ? "" : SqlText(sv.purchase_no)) + "', date('" + (!sv.purchase_dt.HasValue ? "" : sv.purchase_dt.Value.ToString("yyyy-MM-dd")) + "') );");
             }
 
             if (SalesType == Library.Utility.Instance.SaleType)
@@ -798,7 +800,7 @@ namespace InventoryPlus.ViewModel
                     party = ",Party: " + SqlText(SelectedCustomer.name);
                 }
 
-                build.AppendLine("insert into cashbook (date,Head_Id, credit, vrano, vratype, particular ) values (date('" + SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly() + "'), " + DefaultSettings.creditcard_head.ToString() + "," + SelectedSalesHeader.creditcard_amt + ", '" + SelectedSalesHeader.bill_no.ToString() + "', 'C' ,'S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", CC Pay," + party + "');");
+                build.AppendLine("insert into cashbook (date,Head_Id, credit, vrano, vratype, particular ) values (date('" + SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly() + "'), " + DefaultSettings.creditcard_head.ToString() + "," + SelectedSalesHeader.creditcard_amt + ", '" + SelectedSalesHeader.bill_no.ToString() + "', 'C' ,'S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", CC Pay" + party + "');");
             }
 
             return build;

@@ -215,7 +215,7 @@ namespace InventoryPlus.ViewModel
         {
             const string SELECT_QUICKLINK = "select Item_Id, src, Name as Item_Name, text from Sales_QuickLink a inner join Items b on a.Item_Id==b.Id";
             SalesQuicklink = new ObservableCollection<sales_quicklink>(DBHelper.Instance.DbConnection.Query<sales_quicklink>(SELECT_QUICKLINK).ToList());
-            _ItemsColl = Library.Utility.Instance.ItemsColl;
+            ItemsColl = Library.Utility.Instance.ItemsColl;
         }
         public void Save(int SaveType)
         {

@@ -219,7 +219,7 @@ namespace InventoryPlus.Views
             if (stockType.stock_type == 2)
             {
                 //Open Stock in hand form
-                List<Stock_List> stockItems = Helpers.ValuePlusFunc.getStockByBatch(selectedItem, Vm.SalesInvoice.ToList());
+                List<Stock_List> stockItems = Helpers.ValuePlusFunc.getStockByBatch(selectedItem, Vm.SalesInvoice.Where(s => s.IsNewEntry).ToList());
                 if (stockItems == null || stockItems.Count==0)
                 {
                     MessageBox.Show(MessageResources.Stock_is_NILL, selectedItem.name, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -346,6 +346,7 @@ namespace InventoryPlus.Views
                 Sales_invoice item1 = addItem(selectedItem);
                 item1.batch_no = stock.batch_no;
                 item1.batch_dt = stock.batch_dt;
+                item1.mrp = stock.mrp ?? item1.mrp;
                 item1.purchase_no = stock.inv_no;
                 item1.purchase_dt = stock.inv_dt;
                 Vm.CalculateItemAmount(item1);
@@ -528,8 +529,6 @@ namespace InventoryPlus.Views
                 var win = Window.GetWindow(this);
                 win.Close();
             }
-
-            UpdateStatusDescription();
         }
 
         private void EditItem()
@@ -656,7 +655,7 @@ namespace InventoryPlus.Views
                         int currentColumnIndex = grdSales.CurrentRow.Index;
                         grdSales.EndEdit();
                         e.Handled = true;
-                        var item = Vm.SalesInvoice[grdSales.SelectedIndex];
+                        var item = Vm.SalesInvoice[currentColumnIndex];
 
 
                         if (grdSales.CurrentColumn.Index == 5)
