@@ -134,6 +134,8 @@ namespace InventoryPlus.ViewModel
             BatchWiseStock = new ObservableCollection<Purchase_invoice>();
             SelectedItem = new Items();
             RaisePropertyChanged("Items");
+            RaisePropertyChanged("ItemsGroups");
+            RaisePropertyChanged("UnitType");
         }
 
         public void GetStockInfo(Items SelectedItem)

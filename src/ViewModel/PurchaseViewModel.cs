@@ -269,6 +269,7 @@ namespace InventoryPlus.ViewModel
                             s.Head_Id = SelectedPurchaseHeader.Head_Id;
                             s.bill_no = SelectedPurchaseHeader.bill_no.ToUpper();
                             s.bill_dt = SelectedPurchaseHeader.bill_dt.Date;
+                            s.batch_dt = SelectedPurchaseHeader.bill_dt.Date;
                             s.type = SelectedPurchaseHeader.type;
                             s.Id = 0;
                         });

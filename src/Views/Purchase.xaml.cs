@@ -88,7 +88,7 @@ namespace InventoryPlus.Views
                 return;
             }
 
-            if (Vm.PurchaseInvoice.Count == 0 || (Vm.PurchaseInvoice[Vm.PurchaseInvoice.Count - 1].Item_Id != 0))
+            if (Vm.PurchaseInvoice.Count == 0 || (Vm.PurchaseInvoice[0].Item_Id != 0))
             {                
                     string type = Utility.Instance.PurchaseType;
 

@@ -3,6 +3,7 @@
 // grid[row, column] cells, CurrentCell/CurrentRow/CurrentColumn, BeginEdit(row, column), EndEdit, EndEditRow,
 // Refresh/Reload, GroupBy/SortBy, BottomRows (shown under the rows), and the BeginningEdit, LoadedCellPresenter and
 // SelectionChanged events with C1 arguments. Enter and Tab reach the page's KeyDown handlers before the grid moves.
+// Once it has rows the grid has a current cell (the first row's unless another is set), as the program expects.
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -209,6 +210,10 @@ namespace C1.WPF.DataGrid
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
+            // A grid with rows always has a current cell, the first row's until another is made current:
+            // ItemsSearch reads CurrentCell.Value before any row is selected.
+            if (Items.Count > 0 && base.Columns.Count > 0 && (!base.CurrentCell.IsValid || !Items.Contains(CurrentItem)))
+                base.CurrentCell = new DataGridCellInfo(Items[0], base.CurrentColumn ?? ColumnFromDisplayIndex(0));
             OnDataChanged();
         }
 

@@ -13,6 +13,8 @@ namespace Business.Entities.Entities
         public DateTime bill_dt { get; set; }
         public string type { get; set; }
         public string particular { get; set; }
+        public decimal? net_amount { get; set; }
+        public decimal? cash { get; set; }
         public long? modifiedBy { get; set; }
         public DateTime? modifiedOn { get; set; }
     }
