@@ -27,7 +27,7 @@ namespace InventoryPlus.Helpers
 
         public static decimal getStockByQty(Items selectedItem)
         {
-            decimal stockValue = (decimal)DBHelper.Instance.DbConnection.ExecuteScalar<long>(string.Format(SQLHelper.SQL_Stock_by_QTY, selectedItem.Id));
+            decimal stockValue = (decimal)DBHelper.Instance.DbConnection.ExecuteScalar<decimal>(string.Format(SQLHelper.SQL_Stock_by_QTY, selectedItem.Id));
             return stockValue;
         }
 

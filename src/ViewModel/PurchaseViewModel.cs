@@ -62,6 +62,7 @@ namespace InventoryPlus.ViewModel
                 if (value != null)
                 {
                     _SelectedTrader = value;
+                    SelectedPurchaseHeader.Head_Id = value.Id;
                 }
                 RaisePropertyChanged("SelectedTrader");
             }

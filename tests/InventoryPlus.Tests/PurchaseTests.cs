@@ -39,13 +39,12 @@ namespace InventoryPlus.Tests
             return vm.Items.Single(i => i.name == name);
         }
 
-        /// <summary>The page as the user fills it: supplier (the combo also sets the header's Head_Id), bill no and date, then lines.</summary>
+        /// <summary>The page as the user fills it: supplier, bill no and date, then (after the bill is looked up) lines.</summary>
         static PurchaseViewModel Bill(Heads supplier, string billNo, string type)
         {
             var vm = new PurchaseViewModel();
             vm.onLoad();
             vm.SelectedTrader = vm.TranderColl.Single(h => h.Id == supplier.Id);
-            vm.SelectedPurchaseHeader.Head_Id = vm.SelectedTrader.Id;
             vm.SelectedPurchaseHeader.bill_no = billNo;
             vm.SelectedPurchaseHeader.bill_dt = BillDate;
             vm.PurchaseType = type;
@@ -154,6 +153,10 @@ namespace InventoryPlus.Tests
             var supplier = Supplier("Acme");
             var soap = Item("Soap", "General");
 
+            var blank = new PurchaseViewModel();
+            blank.onLoad();
+            Assert.Equal(0, blank.SelectedPurchaseHeader.Head_Id); // the page adds no line to a bill without a supplier
+
             var vm = Bill(supplier, "inv-1", "P");
             Assert.Empty(vm.PurchaseInvoice);
             vm.SelectedPurchaseHeader.particular = "first order";
@@ -206,7 +209,7 @@ namespace InventoryPlus.Tests
 
             // a return is entered against the bill it returns goods of
             vm = Bill(supplier, "INV-1", "R");
-            AddLine(vm, soap, 3);
+            AddLine(vm, soap, 2.5m);
             var line = AddLine(vm, aspirin, 0, "B9");
             Assert.False(vm.ValidateBatchNumberItem());
             line.batch_no = "B1";
@@ -215,7 +218,7 @@ namespace InventoryPlus.Tests
             line.qty = 4;
             vm.Save(1);
 
-            Assert.Equal(1 + 10 - 3, ValuePlusFunc.getStockByQty(soap));
+            Assert.Equal(1 + 10 - 2.5m, ValuePlusFunc.getStockByQty(soap));
             Assert.Equal(30 - 4, ValuePlusFunc.getStockByQty(aspirin));
             Assert.Equal(30 - 4, ValuePlusFunc.getStockByBatch(aspirin).Single().qty);
             Assert.Equal(2, Bill(supplier, "INV-1", "R").PurchaseInvoice.Count);
