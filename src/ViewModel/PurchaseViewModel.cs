@@ -62,6 +62,7 @@ namespace InventoryPlus.ViewModel
                 if (value != null)
                 {
                     _SelectedTrader = value;
+                    SelectedPurchaseHeader.Head_Id = value.Id;
                 }
                 RaisePropertyChanged("SelectedTrader");
             }
@@ -269,6 +270,7 @@ namespace InventoryPlus.ViewModel
                             s.Head_Id = SelectedPurchaseHeader.Head_Id;
                             s.bill_no = SelectedPurchaseHeader.bill_no.ToUpper();
                             s.bill_dt = SelectedPurchaseHeader.bill_dt.Date;
+                            s.batch_dt = SelectedPurchaseHeader.bill_dt.Date;
                             s.type = SelectedPurchaseHeader.type;
                             s.Id = 0;
                         });
