@@ -17,15 +17,6 @@ namespace InventoryPlus.ViewModel
         private List<Heads_groups> _GroupColl = null;
         private Heads _SelectedItem = null;
 
-        public AccountInfoViewModel()
-        {
-            if (IsInDesignMode)
-            {
-                return;
-            }
-            onLoad();
-        }
-
         public List<Heads> LedgerColl
         {
             get

@@ -81,7 +81,6 @@ CREATE TABLE Heads (
     head TEXT,
     name TEXT,
     Group_Id INTEGER,
-    sub_group_id INTEGER,
     COA_Type INTEGER,
     interstate_party BOOLEAN,
     ob NUMERIC,
@@ -246,15 +245,15 @@ INSERT INTO Heads_groups (Id, Group_Name) VALUES (42, 'Duties & Taxes');
 INSERT INTO Heads_groups (Id, Group_Name) VALUES (43, 'Sundry Debtors');
 INSERT INTO Heads_groups (Id, Group_Name) VALUES (44, 'Sundry Creditors');
 
--- Ledgers: Id 1 is the cash customer of the sales page (sub_group_id 20 lists it there).
-INSERT INTO Heads (Id, head, name, Group_Id, sub_group_id, COA_Type, interstate_party, ob, obtype) VALUES (1, 'Cash', 'Cash', 20, 20, NULL, 0, 0, 'CR');
-INSERT INTO Heads (Id, head, name, Group_Id, sub_group_id, COA_Type, interstate_party, ob, obtype) VALUES (2, 'Purchase', 'Purchase', 6, NULL, NULL, 0, 0, 'CR');
-INSERT INTO Heads (Id, head, name, Group_Id, sub_group_id, COA_Type, interstate_party, ob, obtype) VALUES (3, 'Sales', 'Sales', 5, NULL, NULL, 0, 0, 'CR');
-INSERT INTO Heads (Id, head, name, Group_Id, sub_group_id, COA_Type, interstate_party, ob, obtype) VALUES (4, 'VAT', 'VAT', 42, NULL, 42, 0, 0, 'CR');
-INSERT INTO Heads (Id, head, name, Group_Id, sub_group_id, COA_Type, interstate_party, ob, obtype) VALUES (5, 'Round Off', 'Round Off', 14, NULL, NULL, 0, 0, 'CR');
-INSERT INTO Heads (Id, head, name, Group_Id, sub_group_id, COA_Type, interstate_party, ob, obtype) VALUES (6, 'Other Charges', 'Other Charges', 14, NULL, NULL, 0, 0, 'CR');
-INSERT INTO Heads (Id, head, name, Group_Id, sub_group_id, COA_Type, interstate_party, ob, obtype) VALUES (7, 'Bank', 'Bank', 19, NULL, NULL, 0, 0, 'CR');
-INSERT INTO Heads (Id, head, name, Group_Id, sub_group_id, COA_Type, interstate_party, ob, obtype) VALUES (8, 'Credit Card', 'Credit Card', 19, NULL, NULL, 0, 0, 'CR');
+-- Ledgers: Id 1 is the cash customer of the sales page (Group_Id 20 lists it there).
+INSERT INTO Heads (Id, head, name, Group_Id, COA_Type, interstate_party, ob, obtype) VALUES (1, 'Cash', 'Cash', 20, NULL, 0, 0, 'CR');
+INSERT INTO Heads (Id, head, name, Group_Id, COA_Type, interstate_party, ob, obtype) VALUES (2, 'Purchase', 'Purchase', 6, NULL, 0, 0, 'CR');
+INSERT INTO Heads (Id, head, name, Group_Id, COA_Type, interstate_party, ob, obtype) VALUES (3, 'Sales', 'Sales', 5, NULL, 0, 0, 'CR');
+INSERT INTO Heads (Id, head, name, Group_Id, COA_Type, interstate_party, ob, obtype) VALUES (4, 'VAT', 'VAT', 42, 42, 0, 0, 'CR');
+INSERT INTO Heads (Id, head, name, Group_Id, COA_Type, interstate_party, ob, obtype) VALUES (5, 'Round Off', 'Round Off', 14, NULL, 0, 0, 'CR');
+INSERT INTO Heads (Id, head, name, Group_Id, COA_Type, interstate_party, ob, obtype) VALUES (6, 'Other Charges', 'Other Charges', 14, NULL, 0, 0, 'CR');
+INSERT INTO Heads (Id, head, name, Group_Id, COA_Type, interstate_party, ob, obtype) VALUES (7, 'Bank', 'Bank', 19, NULL, 0, 0, 'CR');
+INSERT INTO Heads (Id, head, name, Group_Id, COA_Type, interstate_party, ob, obtype) VALUES (8, 'Credit Card', 'Credit Card', 19, NULL, 0, 0, 'CR');
 
 INSERT INTO company (Id, name, phone, email, Period, last_date_of_entry, IsStartupCompany, hide_Company, company_meta, application_vershion)
 VALUES (1, 'My Company', '', '', '2026-04-01', '2026-04-01 00:00:00', 0, 0, NULL, '1.0.0.0');

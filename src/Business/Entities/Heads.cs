@@ -18,7 +18,6 @@ namespace Business.Entities.Entities
         public string head { get; set; }
         public string name { get; set; }
         public long? Group_Id { get; set; }
-        public long? sub_group_id { get; set; }
         public long? COA_Type { get; set; }
         public bool? interstate_party { get; set; }
         public decimal? ob { get; set; }
