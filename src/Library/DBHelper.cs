@@ -3,7 +3,10 @@
  * company file (.ims); the connection is opened on first use and opened again on the new file
  * after the path changes or Close is called.
  */
+using System;
+using System.Data;
 using System.Data.SQLite;
+using System.Globalization;
 using Dapper;
 
 namespace InventoryPlus
@@ -17,6 +20,26 @@ namespace InventoryPlus
 
         private DBHelper()
         {
+            SqlMapper.AddTypeHandler(new NumberHandler<decimal>());
+            SqlMapper.AddTypeHandler(new NumberHandler<double>());
+            SqlMapper.AddTypeHandler(new NumberHandler<float>());
+        }
+
+        /// <summary>
+        /// SQLite keeps a whole amount as an integer and one with paise as a real, so one column of a
+        /// result can hold both; Dapper would fix the column's type from its first row. This reads each value as it comes.
+        /// </summary>
+        private class NumberHandler<T> : SqlMapper.TypeHandler<T>
+        {
+            public override T Parse(object value)
+            {
+                return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+            }
+
+            public override void SetValue(IDbDataParameter parameter, T value)
+            {
+                parameter.Value = value;
+            }
         }
 
         public static DBHelper Instance

@@ -138,22 +138,26 @@ namespace InventoryPlus.Tests
         {
             var vm = OpenVoucherPage("R");
             vm.Header.Head_Id = 1;
-            AddLine(vm, "R", 3, 150);
+            AddLine(vm, "R", 3, 120);
+            AddLine(vm, "R", 6, 50.25m);
             Save(vm, "R");
 
             var gl = new GeneralLedgerViewModel { ShowOnlyBalance = true };
             gl.GetAllLedgersDetails(new long[] { 1, 3, 7 }, Utility.Instance.FyearStart, Utility.Instance.FyearEnd);
 
             var cash = gl.TransactionsColl.Single(s => s.Head_Id == 1);
-            Assert.Equal(150, cash.balance);
+            Assert.Equal(170.25m, cash.balance);
             Assert.Equal("DB", cash.type);
             Assert.Equal("Cash-in-hand", cash.Group_Name);
             Assert.Equal("CR", gl.TransactionsColl.Single(s => s.Head_Id == 3).type);
             Assert.DoesNotContain(gl.TransactionsColl, s => s.Head_Id == 7);
 
+            // The opening row is whole and the receipt has paise: the rows take both.
             gl.ShowOnlyBalance = false;
-            gl.GetAllLedgersDetails(new long[] { 3 }, Utility.Instance.FyearStart, Utility.Instance.FyearEnd);
-            Assert.Equal(150, gl.TransactionsColl.Single(s => s.vratype == "R").credit);
+            gl.GetAllLedgersDetails(new long[] { 1, 3 }, Utility.Instance.FyearStart, Utility.Instance.FyearEnd);
+            Assert.Equal(170.25m, gl.TransactionsColl.Single(s => s.Head_Id == 1 && s.vratype == "R").debit);
+            Assert.Equal(cash.balance, gl.TransactionsColl.Last(s => s.Head_Id == 1).balance);
+            Assert.Equal(120, gl.TransactionsColl.Single(s => s.Head_Id == 3 && s.vratype == "R").credit);
         }
 
         [Fact]
