@@ -138,7 +138,7 @@ namespace InventoryPlus.View
                 return;
 
 
-            MailAttachment ma = AttachmentColl.FirstOrDefault(s => s.Path == path);
+            MailAttachment ma = AttachmentColl.FirstOrDefault(s => s.Path == path && s.Filename == btn.CommandParameter.ToString());
             AttachmentColl.Remove(ma);
             lstAttachment.ItemsSource = AttachmentColl;
             lstAttachment.Items.Refresh();

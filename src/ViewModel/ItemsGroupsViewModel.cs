@@ -111,6 +111,7 @@ namespace InventoryPlus.ViewModel
                 if (value != null)
                 {
                     _SelectedGroupItem = value;
+                    IsDeleteBtnEnable = false;
                     if (_SelectedGroupItem.Id > 0)
                     {
                         IsDeleteBtnEnable = true;
@@ -275,6 +276,7 @@ namespace InventoryPlus.ViewModel
                 {
                     try
                     {
+                        Connection.Execute("update Items set gpname=@group_name where gpname=(select group_name from Item_groups where Id=@Id)", new { _SelectedGroupItem.group_name, _SelectedGroupItem.Id });
                         SimpleCRUD.Update(Connection, _SelectedGroupItem);
                         transaction.Commit();
                     }
@@ -284,6 +286,7 @@ namespace InventoryPlus.ViewModel
                         throw;
                     }
                 }
+                Utility.Instance.ItemsColl = new List<Items>(Connection.GetList<Items>());
             }
             //Delete
             if (saveType == 3 && _SelectedGroupItem != null)

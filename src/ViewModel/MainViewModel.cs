@@ -70,7 +70,6 @@ namespace InventoryPlus.ViewModel
             get { return currentSelectedPage; }
             set
             {
-                if (currentSelectedPage == value) { return; }
                 currentSelectedPage = value;
                 RaisePropertyChanged(CurrentSelectedPagePropertyName);
             }

@@ -94,6 +94,37 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void DeleteIsOffForANewGroup()
+        {
+            TestCompany.Create();
+            var vm = new ItemsGroupsViewModel();
+            vm.onLoadItemsGroups();
+            vm.SelectedGroupItem = vm.ItemsGroups.Single();
+            Assert.True(vm.IsDeleteBtnEnable);
+            vm.SelectedGroupItem = new Item_groups();
+            Assert.False(vm.IsDeleteBtnEnable);
+        }
+
+        [Fact]
+        public void ARenamedGroupKeepsItsItems()
+        {
+            TestCompany.Create();
+            var group = Group("Liquids", 1);
+            var syrup = Item("Syrup", "Liquids");
+            var vm = new ItemsGroupsViewModel();
+            vm.onLoadItemsGroups();
+            vm.SelectedGroupItem = vm.ItemsGroups.Single(g => g.Id == group.Id);
+            vm.SelectedGroupItem.group_name = "Syrups";
+            vm.SaveGroup(ItemsGroupsViewModel.DBOperation.Edit);
+            Assert.True(vm.GroupNameExistInItem("Syrups"));
+
+            var bill = new PurchaseViewModel();
+            bill.onLoad();
+            AddLine(bill, syrup, 1);
+            Assert.Equal(10, bill.PurchaseInvoice[0].lc);
+        }
+
+        [Fact]
         public void UnitsAreAddedChangedAndDeleted()
         {
             TestCompany.Create();
