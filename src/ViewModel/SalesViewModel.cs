@@ -28,6 +28,7 @@ namespace InventoryPlus.ViewModel
         private defaults _DefaultSettings;
         private Heads _SelectedCustomer;
         private List<Heads> _CustomerColl;
+        private Task _LoadCustomerTask;
         private Sales_header _SelectedSales;
         private Sales_address _SelectedSalesAddress;
         private ObservableCollection<Sales_invoice> _SalesInvoice;
@@ -369,6 +370,7 @@ namespace InventoryPlus.ViewModel
                 }
 
             }, "LoadCustomerAsync");
+            _LoadCustomerTask = task;
             task.Start();
         }
 
@@ -504,6 +506,7 @@ namespace InventoryPlus.ViewModel
 
         public void FindSale(long BillNo, DateTime BillDt, string Type)
         {
+            _LoadCustomerTask?.Wait();
             IsEdit = false;
             var header = SimpleCRUD.GetList<Sales_header>(DBHelper.Instance.DbConnection, "where bill_no=" + BillNo.ToString() + " and date(bill_dt)=date('" + BillDt.ConvertToDbStringDateOnly() + "') and type='" + SqlText(Type) + "'").FirstOrDefault();
             SelectedSalesHeader = header;

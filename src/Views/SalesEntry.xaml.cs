@@ -735,7 +735,7 @@ namespace InventoryPlus.Views
                     dlgSalesItem.txtStockInHand.Text = salesItem.stock_qty.ToString();
                     dlgSalesItem.txtRackNo.Text = item.rack_no;
                     dlgSalesItem.txtBatchNo.Text = salesItem.batch_no;
-                    dlgSalesItem.txtBatchNo.Text = salesItem.batch_dt.ToString();
+                    dlgSalesItem.txtBatchDt.Text = salesItem.batch_dt.ToString();
                 }
 
                 dlgSalesItem.ShowDialog();

@@ -30,6 +30,14 @@ namespace InventoryPlus.Tests
             protected override IEnumerable<Task> GetScheduledTasks() { return null; }
         }
 
+        /// <summary>Holds the tasks until one is waited on or Release runs them, as a busy machine may.</summary>
+        private class HeldScheduler : InlineScheduler
+        {
+            private readonly List<Task> held = new List<Task>();
+            protected override void QueueTask(Task task) { held.Add(task); }
+            public void Release() { for (int i = 0; i < held.Count; i++) TryExecuteTask(held[i]); }
+        }
+
         private static void Run(Action body)
         {
             Task.Factory.StartNew(body, CancellationToken.None, TaskCreationOptions.None, new InlineScheduler()).GetAwaiter().GetResult();
@@ -191,6 +199,33 @@ namespace InventoryPlus.Tests
                 Assert.Equal(0, Rows<long>("select (select count(*) from Sales_invoice where bill_no=1)+(select count(*) from cashbook)").Single());
                 Assert.False(vm.IsEdit);
             });
+        }
+
+        [Fact]
+        public void ABillOpenedFromAReportKeepsItsCustomerAndChequePartWhileTheCustomersStillLoad()
+        {
+            Run(() =>
+            {
+                NewCompany();
+                Items rice = Buy("Rice", 10);
+                var vm = NewBill();
+                vm.SelectedCustomer = vm.CustomerColl.Single(s => s.Id == customerId);
+                AddLine(vm, rice, 3);
+                vm.SelectedSalesHeader.cash_amt = 20;
+                vm.SelectedSalesHeader.cheque_amt = 43;
+                vm.Save(1);
+            });
+            var scheduler = new HeldScheduler();
+            Task.Factory.StartNew(() =>
+            {
+                var vm = NewBill();
+                vm.FindSale(1, Utility.Instance.LoginDate, "S");
+                scheduler.Release();
+
+                Assert.Equal(customerId, vm.SelectedCustomer.Id);
+                Assert.Equal(43m, vm.SelectedSalesHeader.cheque_amt);
+                Assert.Equal(LocalResources.TooltipResources.Cheque_Transaction, vm.PaymentType);
+            }, CancellationToken.None, TaskCreationOptions.None, scheduler).GetAwaiter().GetResult();
         }
 
         [Fact]
