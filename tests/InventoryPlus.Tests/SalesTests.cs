@@ -80,6 +80,17 @@ namespace InventoryPlus.Tests
             return vm;
         }
 
+        /// <summary>A bill of 3 of the item to the customer, paid in cash and by cheque.</summary>
+        private static SalesViewModel CreditBill(Items item, decimal cash, decimal cheque)
+        {
+            var vm = NewBill();
+            vm.SelectedCustomer = vm.CustomerColl.Single(s => s.Id == customerId);
+            AddLine(vm, item, 3);
+            vm.SelectedSalesHeader.cash_amt = cash;
+            vm.SelectedSalesHeader.cheque_amt = cheque;
+            return vm;
+        }
+
         /// <summary>Adds a line as the page's addItem does (and, for a batch, the picked stock).</summary>
         private static Sales_invoice AddLine(SalesViewModel vm, Items item, decimal qty, DataSet.Stock_List batch = null)
         {
@@ -140,13 +151,9 @@ namespace InventoryPlus.Tests
             {
                 NewCompany();
                 Items rice = Buy("Rice", 10);
-                var vm = NewBill();
-                vm.SelectedCustomer = vm.CustomerColl.Single(s => s.Id == customerId);
+                var vm = CreditBill(rice, 20, 43);
                 Assert.Equal(LocalResources.TooltipResources.Cheque_Transaction, vm.PaymentType);
                 vm.SelectedCustomer.address1 = "New street";
-                AddLine(vm, rice, 3);
-                vm.SelectedSalesHeader.cash_amt = 20;
-                vm.SelectedSalesHeader.cheque_amt = 43;
 
                 vm.Save(1);
 
@@ -164,11 +171,7 @@ namespace InventoryPlus.Tests
             {
                 NewCompany();
                 Items rice = Buy("Rice", 10);
-                var vm = NewBill();
-                vm.SelectedCustomer = vm.CustomerColl.Single(s => s.Id == customerId);
-                AddLine(vm, rice, 3);
-                vm.SelectedSalesHeader.cash_amt = 0;
-                vm.SelectedSalesHeader.cheque_amt = 63;
+                var vm = CreditBill(rice, 0, 63);
                 vm.Save(1);
                 AddLine(vm, rice, 1);
                 vm.Save(1);
@@ -207,13 +210,7 @@ namespace InventoryPlus.Tests
             Run(() =>
             {
                 NewCompany();
-                Items rice = Buy("Rice", 10);
-                var vm = NewBill();
-                vm.SelectedCustomer = vm.CustomerColl.Single(s => s.Id == customerId);
-                AddLine(vm, rice, 3);
-                vm.SelectedSalesHeader.cash_amt = 20;
-                vm.SelectedSalesHeader.cheque_amt = 43;
-                vm.Save(1);
+                CreditBill(Buy("Rice", 10), 20, 43).Save(1);
             });
             var scheduler = new HeldScheduler();
             Task.Factory.StartNew(() =>
