@@ -498,6 +498,9 @@ namespace InventoryPlus.Library
 
             //backup will not start if autobackup set to false
             Business.Entities.Entities.Backup_details ObjBkp = Dapper.SimpleCRUD.GetList<Business.Entities.Entities.Backup_details>(DBHelper.Instance.DbConnection).FirstOrDefault();
+            // A forced backup with no details row uses the template's settings.
+            if (ObjBkp == null && IsForcedBackup)
+                ObjBkp = new Business.Entities.Entities.Backup_details { autobackup = false, backupfile = "Long Date with .bkp extension" };
             if ((ObjBkp != null && ObjBkp.autobackup.Value) || IsForcedBackup)
             {
                 // Frequency 0, 1 and 2 add 1, 7 and 14 days to the last backup date. Any other

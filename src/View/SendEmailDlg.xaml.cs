@@ -48,7 +48,9 @@ namespace InventoryPlus.View
                 byte[] data;
                 foreach (string path in files)
                 {
-                    data = File.ReadAllBytes(path);
+                    // The logger keeps the current log open for writing, so it is read with that share.
+                    using (var log = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (var copy = new MemoryStream()) { log.CopyTo(copy); data = copy.ToArray(); }
                     AttachmentColl.Add(new MailAttachment(data, Path.GetFileName(path), logspath));
                 }
             }

@@ -179,6 +179,7 @@ namespace InventoryPlus.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    return false;
                 }
             }
             return true;
@@ -196,6 +197,7 @@ namespace InventoryPlus.ViewModel
             }
             catch (Exception ex)
             {
+                return false;
             }
             return true;
         }

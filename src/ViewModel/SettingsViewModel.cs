@@ -332,8 +332,10 @@ namespace InventoryPlus.ViewModel
         {
             var con = DBHelper.Instance.DbConnection;
             {
-                SelectedItem = con.GetList<Users>(new { Id }).FirstOrDefault();
-                SelectedItem.Roles = new List<UsersRole>(con.GetList<UsersRole>(new { UsersId = Id }));
+                var user = con.GetList<Users>(new { Id }).FirstOrDefault();
+                if (user != null)
+                    user.Roles = new List<UsersRole>(con.GetList<UsersRole>(new { UsersId = Id }));
+                SelectedItem = user;
             };
         }
         private void LoadRoles()
@@ -464,7 +466,7 @@ namespace InventoryPlus.ViewModel
             {
                 try
                 {
-                    con.Query("UPDATE [Users] SET Password = @newPsw,modifiedOn=datetime(@modifiedOn) WHERE ID=@ID", new { ID = SelectedItem.Id, newPsw, modifiedOn = DateTime.Now.ConvertToDbString() });
+                    con.Query("UPDATE [Users] SET Password = @newPsw,modifiedOn=datetime(@modifiedOn) WHERE ID=@ID", new { ID = Id, newPsw, modifiedOn = DateTime.Now.ConvertToDbString() });
                     tran.Commit();
                 }
                 catch (Exception)

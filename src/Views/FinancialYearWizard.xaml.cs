@@ -364,6 +364,7 @@ namespace InventoryPlus.Views
             if (MessageBox.Show(LocalResources.MessageResources.Do_you_want_to_update_the_OB_with_previous_year_CB,
                 LocalResources.MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
 
+            string oldFile = null;
             try
             {
                 lblWaitUpdatingFyear.Visibility = System.Windows.Visibility.Visible;
@@ -371,7 +372,7 @@ namespace InventoryPlus.Views
 
 
                 InventoryPlus.DBHelper.Instance.Close();
-                string oldFile = InventoryPlus.DBHelper.Instance.SqliteDBPath;
+                oldFile = InventoryPlus.DBHelper.Instance.SqliteDBPath;
                 InventoryPlus.DBHelper.Instance.SqliteDBPath = lblSelectedCompanyFileName.Text;
                 var cn = InventoryPlus.DBHelper.Instance.DbConnection;
                 Library.Utility.Instance.LoadDefaults();
@@ -418,6 +419,13 @@ namespace InventoryPlus.Views
             }
             catch (Exception ex)
             {
+                // Back to the open company when the failure came while the previous year file was open.
+                if (oldFile != null && InventoryPlus.DBHelper.Instance.SqliteDBPath != oldFile)
+                {
+                    InventoryPlus.DBHelper.Instance.SqliteDBPath = oldFile;
+                    Library.Utility.Instance.LoadDefaults();
+                    Library.Utility.Instance.UpdateFinancialYear();
+                }
                 MessageBox.Show(ex.Message, LocalResources.MessageResources.Warning, MessageBoxButton.OK);
                 throw ex;
             }

@@ -178,12 +178,12 @@ namespace InventoryPlus
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 string FilName = Path.GetFileNameWithoutExtension(dlg.FileName);
-                if (FilName.IndexOf("'") > 0 || FilName.IndexOf(".") > 0)
+                if (FilName.IndexOf("'") >= 0 || FilName.IndexOf(".") >= 0)
                 {
                     System.Windows.MessageBox.Show(LocalResources.MessageResources.Do_not_enter_special_charector, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return false;
                 }
-                FilName = dlg.InitialDirectory + @"\" + FilName + ".ims";
+                FilName = Path.GetDirectoryName(dlg.FileName) + @"\" + FilName + ".ims";
                 if (System.IO.File.Exists(FilName))
                 {
                     System.Windows.MessageBox.Show(LocalResources.MessageResources.File_Exist, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);

@@ -225,7 +225,7 @@ namespace InventoryPlus.Views
         private void txtFyearFromDate_DateTimeChanged(object sender, NullablePropertyChangedEventArgs<DateTime> e)
         {
             if (!this.IsInitialized) return;
-            if (e.NewValue.Value.Month == 4 || e.NewValue.Value.Month == 1)
+            if (e.NewValue.HasValue && (e.NewValue.Value.Month == 4 || e.NewValue.Value.Month == 1))
             {
                 DateTime newdate = new DateTime(e.NewValue.Value.Year, e.NewValue.Value.Month, 1);
                 Vm.Company.Period = newdate;

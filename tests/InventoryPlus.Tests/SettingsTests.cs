@@ -72,6 +72,18 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void BackupNowWithoutBackupDetailsCopiesToTheProgramFolder()
+        {
+            TestCompany.Create();
+            DBHelper.Instance.DbConnection.Execute("delete from Backup_details");
+            string name = System.Windows.Forms.Application.StartupPath + "\\" + DateTime.Now.ToString("dd-MMMM-yyyy") + ".bkp";
+
+            Assert.True(Utility.Instance.Backup(true));
+            Assert.True(File.Exists(name));
+            File.Delete(name);
+        }
+
+        [Fact]
         public void ANewFinancialYearCarriesBalancesAndStockIntoANewFile()
         {
             string oldFile = TestCompany.Create();
@@ -214,12 +226,21 @@ namespace InventoryPlus.Tests
             vm.GetCurrentLoggedInUser(Utility.Instance.Identity.Id);
             // The window compares the old password typed with this one.
             Assert.Equal("admin", vm.SelectedItem.Password.Trim());
+            Assert.True(vm.RoleColl.Single(s => s.Role == "Administrator").IsSelected);
 
             Assert.True(vm.UpdatePassword(vm.SelectedItem.Id, "secret"));
 
             var service = new AuthenticationService();
             Assert.Equal(1, service.AuthenticateUser("admin", "secret").Id);
             Assert.Throws<UnauthorizedAccessException>(() => service.AuthenticateUser("admin", "admin"));
+        }
+
+        [Fact]
+        public void APasswordChangeGoesToTheUserGivenWithNoneSelected()
+        {
+            TestCompany.Create();
+            Assert.True(new UsersViewModel().UpdatePassword(1, "secret"));
+            Assert.Equal(1, new AuthenticationService().AuthenticateUser("admin", "secret").Id);
         }
     }
 }
