@@ -204,7 +204,7 @@ namespace InventoryPlus.ViewModel
                     invItm.rate = selectedItm.selling_rate;
                     invItm.qty = selectedItm.purchase_unit;
                     invItm.vat_per = selectedItm.vat;
-                    ShowExpireDate = ItemsGroups.Where(s=>s.group_name ==selectedItm.gpname).FirstOrDefault().show_expiredt.Value;
+                    ShowExpireDate = ItemsGroups.Where(s=>s.group_name ==selectedItm.gpname).FirstOrDefault()?.show_expiredt == true;
                 }
                 RaisePropertyChanged("PurchaseInvoice");
             }

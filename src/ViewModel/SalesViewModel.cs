@@ -24,6 +24,7 @@ namespace InventoryPlus.ViewModel
         #region Fields
         LocalReport objReportLocal;
         RDLCPrinter rdlcPrinter;
+        private readonly object _PrintLock = new object();
         private bool _IsEdit;
         private defaults _DefaultSettings;
         private Heads _SelectedCustomer;
@@ -79,21 +80,21 @@ namespace InventoryPlus.ViewModel
             {
                 if (value != null)
                 {
-                    this._SelectedCustomer = value.DeepClone();
+                    Heads customer = this._SelectedCustomer = value.DeepClone();
                     SelectedSalesHeader.Head_Id = value.Id;
                     Task task = new Task(obj =>
                     {
                         if (value.Group_Id != Library.Utility.Instance.CashAccount && value != null)
                         {
                             var data = ValuePlusFunc.getLedgerBalance(value);
-                            this._SelectedCustomer.ob = data.balance;
-                            this._SelectedCustomer.obtype = data.type;
+                            customer.ob = data.balance;
+                            customer.obtype = data.type;
                             this.RaisePropertyChanged("SelectedCustomer");
                         }
                         else
                         {
-                            this._SelectedCustomer.ob = null;
-                            this._SelectedCustomer.obtype = "";
+                            customer.ob = null;
+                            customer.obtype = "";
                         }
                     }, "LoadBalance");
                     task.Start();
@@ -568,6 +569,10 @@ namespace InventoryPlus.ViewModel
 
                 IsEdit = true;
             }
+            else
+            {
+                Refresh();
+            }
         }
 
         public List<Sales_header> SearchInvoice(string condition, string displayTotalTransactions, bool loadChild)
@@ -626,13 +631,14 @@ namespace InventoryPlus.ViewModel
             if (saveType == 1)
             {
                 StringBuilder sb = new StringBuilder();
-                sb = BuildSql(sb);
+                DynamicParameters args = new DynamicParameters();
+                sb = BuildSql(sb, args);
 
                 using (var tran = dbConnection.BeginTransaction())
                 {
                     try
                     {
-                        newID = dbConnection.ExecuteScalar<long>(sb.ToString());
+                        newID = dbConnection.ExecuteScalar<long>(sb.ToString(), args);
                         if (!IsEdit)
                         {
                             SelectedSalesHeader.bill_no = newID;
@@ -642,9 +648,10 @@ namespace InventoryPlus.ViewModel
                         if (SelectedSalesHeader.cheque_amt > 0 || SelectedSalesHeader.creditcard_amt > 0)
                         {
                             sb = new StringBuilder();
-                            sb = BuildSqlForCashbook(sb);
+                            args = new DynamicParameters();
+                            sb = BuildSqlForCashbook(sb, args);
 
-                            dbConnection.ExecuteScalar<long>(sb.ToString());
+                            dbConnection.ExecuteScalar<long>(sb.ToString(), args);
                         }
 
                         tran.Commit();
@@ -670,11 +677,11 @@ namespace InventoryPlus.ViewModel
                     try
                     {
                         StringBuilder sb = new StringBuilder();
-                        sb.AppendLine("delete from Sales_address where bill_no= " + SelectedSalesHeader.bill_no + " and type='" + this.SelectedSalesHeader.type + "';");
-                        sb.AppendLine("delete from Sales_invoice where bill_no= " + SelectedSalesHeader.bill_no + " and type='" + this.SelectedSalesHeader.type + "';");
-                        sb.AppendLine("delete from Sales_header where bill_no= " + SelectedSalesHeader.bill_no + " and type='" + this.SelectedSalesHeader.type + "';");
+                        sb.AppendLine("delete from Sales_address where bill_no=@bill_no and date(bill_dt)=date(@bill_dt) and type=@type;");
+                        sb.AppendLine("delete from Sales_invoice where bill_no=@bill_no and date(bill_dt)=date(@bill_dt) and type=@type;");
+                        sb.AppendLine("delete from Sales_header where bill_no=@bill_no and date(bill_dt)=date(@bill_dt) and type=@type;");
                         sb.AppendLine("delete from cashbook where vrano= '" + SelectedSalesHeader.bill_no.ToString() + "' and date(date)=date('" + SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly() + "') and vratype='" + this.SelectedSalesHeader.type + "';");
-                        dbConnection.Execute(sb.ToString());
+                        dbConnection.Execute(sb.ToString(), new { SelectedSalesHeader.bill_no, bill_dt = SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly(), SelectedSalesHeader.type });
                         tran.Commit();
                         this.SalesType = Library.Utility.Instance.SaleType;
                         this.Refresh();
@@ -696,7 +703,14 @@ namespace InventoryPlus.ViewModel
             return value == null ? null : value.Replace("'", "''");
         }
 
-        private StringBuilder BuildSql(StringBuilder build)
+        private static string Arg(DynamicParameters args, object value)
+        {
+            string name = "@p" + args.ParameterNames.Count();
+            args.Add(name, value);
+            return name;
+        }
+
+        private StringBuilder BuildSql(StringBuilder build, DynamicParameters args)
         {
             if (this.IsEdit)
             {
@@ -745,7 +759,7 @@ namespace InventoryPlus.ViewModel
                 billNo = SelectedSalesHeader.bill_no.ToString();
             }
 
-            build.AppendLine("insert into Sales_header (bill_no, bill_dt, ref_no, Head_Id, cheque_amt, cash_amt, bank_other_amt, creditcard_amt, rounded_amt, net_amount, type, modifiedBy,modifiedOn) values (" + billNo + " ,'" + BillDate_Time + "', '" + SqlText(SelectedSalesHeader.ref_no) + "', " + SelectedSalesHeader.Head_Id.ToString() + ", " + (SelectedSalesHeader.cheque_amt ?? 0).ToString() + ", " + (SelectedSalesHeader.cash_amt ?? 0).ToString() + ", " + (SelectedSalesHeader.bank_other_amt.HasValue ? SelectedSalesHeader.bank_other_amt.Value.ToString() : "0") + ", " + (SelectedSalesHeader.creditcard_amt ?? 0).ToString() + ", " + (SelectedSalesHeader.rounded_amt ?? 0).ToString() + ", " + SelectedSalesHeader.net_amount.ToString() + ", '" + SelectedSalesHeader.type + "', " + Library.Utility.Instance.Identity.Id.ToString() + ", datetime('" + DateTime.Now.ConvertToDbString() + "') );");
+            build.AppendLine("insert into Sales_header (bill_no, bill_dt, ref_no, Head_Id, cheque_amt, cash_amt, bank_other_amt, creditcard_amt, rounded_amt, net_amount, type, modifiedBy,modifiedOn) values (" + billNo + " ," + Arg(args, BillDate_Time) + ", " + Arg(args, SelectedSalesHeader.ref_no ?? "") + ", " + Arg(args, SelectedSalesHeader.Head_Id) + ", " + Arg(args, SelectedSalesHeader.cheque_amt ?? 0) + ", " + Arg(args, SelectedSalesHeader.cash_amt ?? 0) + ", " + Arg(args, SelectedSalesHeader.bank_other_amt.HasValue ? SelectedSalesHeader.bank_other_amt.Value : 0) + ", " + Arg(args, SelectedSalesHeader.creditcard_amt ?? 0) + ", " + Arg(args, SelectedSalesHeader.rounded_amt ?? 0) + ", " + Arg(args, SelectedSalesHeader.net_amount) + ", " + Arg(args, SelectedSalesHeader.type) + ", " + Arg(args, Library.Utility.Instance.Identity.Id) + ", datetime(" + Arg(args, DateTime.Now.ConvertToDbString()) + ") );");
 
             if (IsCustomerAddressChangedVerify(SelectedCustomer))
             {
@@ -754,7 +768,7 @@ namespace InventoryPlus.ViewModel
 
             foreach (Sales_invoice sv in SalesInvoice)
             {
-                build.AppendLine("insert into Sales_invoice (Item_Id, bill_no, bill_dt, mrp, qty, rate, type, batch_no, batch_dt, vat_per, vat_amt, discount, purchase_no, purchase_dt) values (" + sv.Item_Id.ToString() + ", " + billNo + ", '" + BillDate_Time + "', " + (!sv.mrp.HasValue ? "null" : sv.mrp.ToString()) + ", " + sv.qty.ToString() + ", " + sv.rate.ToString() + ",'" + SelectedSalesHeader.type + "', '" + (sv.batch_no == null ? "" : SqlText(sv.batch_no)) + "', date('" + (!sv.batch_dt.HasValue ? "" : sv.batch_dt.Value.ToString("yyyy-MM-dd")) + "'), " + (!sv.vat_per.HasValue ? "0" : sv.vat_per.ToString()) + "," + (!sv.vat_amt.HasValue ? "0" : sv.vat_amt.ToString()) + ", " + (!sv.discount.HasValue ? "0" : sv.discount.ToString()) + ", '" + (sv.purchase_no == null ? "" : SqlText(sv.purchase_no)) + "', date('" + (!sv.purchase_dt.HasValue ? "" : sv.purchase_dt.Value.ToString("yyyy-MM-dd")) + "') );");
+                build.AppendLine("insert into Sales_invoice (Item_Id, bill_no, bill_dt, mrp, qty, rate, type, batch_no, batch_dt, vat_per, vat_amt, discount, purchase_no, purchase_dt) values (" + Arg(args, sv.Item_Id) + ", " + billNo + ", " + Arg(args, BillDate_Time) + ", " + Arg(args, sv.mrp) + ", " + Arg(args, sv.qty) + ", " + Arg(args, sv.rate) + "," + Arg(args, SelectedSalesHeader.type) + ", " + Arg(args, sv.batch_no ?? "") + ", date(" + Arg(args, !sv.batch_dt.HasValue ? "" : sv.batch_dt.Value.ToString("yyyy-MM-dd")) + "), " + Arg(args, sv.vat_per ?? 0) + "," + Arg(args, sv.vat_amt ?? 0) + ", " + Arg(args, sv.discount ?? 0) + ", " + Arg(args, sv.purchase_no ?? "") + ", date(" + Arg(args, !sv.purchase_dt.HasValue ? "" : sv.purchase_dt.Value.ToString("yyyy-MM-dd")) + ") );");
             }
 
             if (SalesType == Library.Utility.Instance.SaleType)
@@ -769,17 +783,17 @@ namespace InventoryPlus.ViewModel
             return build;
         }
 
-        private StringBuilder BuildSqlForCashbook(StringBuilder build)
+        private StringBuilder BuildSqlForCashbook(StringBuilder build, DynamicParameters args)
         {
 
             if (SelectedSalesHeader.cheque_amt > 0 && SelectedSalesHeader.type == "S")
             {
-                build.AppendLine("insert into cashbook (date,Head_Id, debit, vrano, vratype, particular ) values (date('" + SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly() + "'), " + DefaultSettings.bank_chrg_head.ToString() + "," + SelectedSalesHeader.cheque_amt + ", '" + SelectedSalesHeader.bill_no.ToString() + "', 'S' ,'S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", Party: " + SqlText(SelectedCustomer.name) + "');");
+                build.AppendLine("insert into cashbook (date,Head_Id, debit, vrano, vratype, particular ) values (date(" + Arg(args, SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly()) + "), " + Arg(args, DefaultSettings.bank_chrg_head) + "," + Arg(args, SelectedSalesHeader.cheque_amt) + ", " + Arg(args, SelectedSalesHeader.bill_no.ToString()) + ", 'S' ," + Arg(args, "S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", Party: " + SelectedCustomer.name) + ");");
             }
 
             if (SelectedSalesHeader.cheque_amt > 0 && SelectedSalesHeader.type == "C")
             {
-                build.AppendLine("insert into cashbook (date,Head_Id, credit, vrano, vratype, particular ) values (date('" + SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly() + "'), " + DefaultSettings.bank_chrg_head.ToString() + "," + SelectedSalesHeader.cheque_amt + ", '" + SelectedSalesHeader.bill_no.ToString() + "', 'C' ,'S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", Party: " + SqlText(SelectedCustomer.name) + "');");
+                build.AppendLine("insert into cashbook (date,Head_Id, credit, vrano, vratype, particular ) values (date(" + Arg(args, SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly()) + "), " + Arg(args, DefaultSettings.bank_chrg_head) + "," + Arg(args, SelectedSalesHeader.cheque_amt) + ", " + Arg(args, SelectedSalesHeader.bill_no.ToString()) + ", 'C' ," + Arg(args, "S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", Party: " + SelectedCustomer.name) + ");");
             }
 
             if (SelectedSalesHeader.creditcard_amt > 0 && SelectedSalesHeader.type == "S")
@@ -788,10 +802,10 @@ namespace InventoryPlus.ViewModel
 
                 if (SelectedCustomer.name != null && SelectedCustomer.name.ToUpper().Trim() != "CASH")
                 {
-                    party = ",Party: " + SqlText(SelectedCustomer.name);
+                    party = ",Party: " + SelectedCustomer.name;
                 }
 
-                build.AppendLine("insert into cashbook (date,Head_Id, debit, vrano, vratype, particular ) values (date('" + SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly() + "'), " + DefaultSettings.creditcard_head.ToString() + "," + SelectedSalesHeader.creditcard_amt + ", '" + SelectedSalesHeader.bill_no.ToString() + "', 'S' ,'S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", CC Pay" + party + "');");
+                build.AppendLine("insert into cashbook (date,Head_Id, debit, vrano, vratype, particular ) values (date(" + Arg(args, SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly()) + "), " + Arg(args, DefaultSettings.creditcard_head) + "," + Arg(args, SelectedSalesHeader.creditcard_amt) + ", " + Arg(args, SelectedSalesHeader.bill_no.ToString()) + ", 'S' ," + Arg(args, "S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", CC Pay" + party) + ");");
             }
 
             if (SelectedSalesHeader.creditcard_amt > 0 && SelectedSalesHeader.type == "C")
@@ -800,10 +814,10 @@ namespace InventoryPlus.ViewModel
 
                 if (SelectedCustomer.name != null && SelectedCustomer.name.ToUpper().Trim() != "CASH")
                 {
-                    party = ",Party: " + SqlText(SelectedCustomer.name);
+                    party = ",Party: " + SelectedCustomer.name;
                 }
 
-                build.AppendLine("insert into cashbook (date,Head_Id, credit, vrano, vratype, particular ) values (date('" + SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly() + "'), " + DefaultSettings.creditcard_head.ToString() + "," + SelectedSalesHeader.creditcard_amt + ", '" + SelectedSalesHeader.bill_no.ToString() + "', 'C' ,'S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", CC Pay" + party + "');");
+                build.AppendLine("insert into cashbook (date,Head_Id, credit, vrano, vratype, particular ) values (date(" + Arg(args, SelectedSalesHeader.bill_dt.ConvertToDbStringDateOnly()) + "), " + Arg(args, DefaultSettings.creditcard_head) + "," + Arg(args, SelectedSalesHeader.creditcard_amt) + ", " + Arg(args, SelectedSalesHeader.bill_no.ToString()) + ", 'C' ," + Arg(args, "S. Bill No " + SelectedSalesHeader.bill_no.ToString() + ", CC Pay" + party) + ");");
             }
 
             return build;
@@ -865,7 +879,7 @@ namespace InventoryPlus.ViewModel
                             printPreview.Topmost = true;
                             printPreview.ShowDialog();
                         }
-                        else
+                        else lock (_PrintLock)
                         {
                             if (objReportLocal == null)
                             {

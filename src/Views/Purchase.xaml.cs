@@ -25,7 +25,7 @@ namespace InventoryPlus.Views
         {
             Language = XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag);
             Vm.onLoad();
-            if (Vm.DefaultSettings.barcode_enabled.Value)
+            if (Vm.DefaultSettings.barcode_enabled == true)
             {
                 grdPurchase.Columns[0].Visibility = System.Windows.Visibility.Visible;
             }
@@ -382,7 +382,10 @@ namespace InventoryPlus.Views
             if (e.Key == Key.Q && (Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
             {
                 e.Handled = true;
-                grdPurchase.BeginEdit(grdPurchase.CurrentRow.Index, 7);
+                if (grdPurchase.CurrentRow != null)
+                {
+                    grdPurchase.BeginEdit(grdPurchase.CurrentRow.Index, 7);
+                }
             }
             
             if (e.Key == Key.F2)

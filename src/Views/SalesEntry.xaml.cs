@@ -83,7 +83,7 @@ namespace InventoryPlus.Views
             txtItemSearch.KeyDown += new KeyEventHandler(txtItemSearch_KeyDown);
             txtItemSearch.Focus();
 
-            if (Vm.DefaultSettings.barcode_enabled.Value == true)
+            if (Vm.DefaultSettings.barcode_enabled == true)
             {
                 grdSales.Columns[2].Header = LabelResources.Barcode;
             }
@@ -535,7 +535,7 @@ namespace InventoryPlus.Views
         {
             if (Vm.SalesInvoice.Count > 0)
             {
-                grdSales.SelectedIndex = 0;
+                grdSales.SelectedIndex = Vm.SalesInvoice.Count - 1;
                 grdSales.CurrentCell = grdSales[Vm.SalesInvoice.Count - 1, 3];
                 grdSales.BeginEdit();
                 grdSales.Focus();
@@ -629,6 +629,7 @@ namespace InventoryPlus.Views
                     _Cal = new Process();
                     _Cal.StartInfo.FileName = "Calc.exe";
                     _Cal.Start();
+                    _Cal.Dispose();
                 }
                 else
                 {

@@ -123,7 +123,6 @@ namespace InventoryPlus.Views
                     break;
                 case System.Windows.Forms.DialogResult.Cancel:
                 default :                    
-                    Vm.SelectedSalesQuicklink.src = "";                    
                     break;
             }
         }

@@ -125,6 +125,20 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void AnItemOfAGroupWithNoExpiryFlagFillsItsLine()
+        {
+            TestCompany.Create();
+            var groups = new ItemsGroupsViewModel();
+            groups.onLoadItemsGroups();
+            groups.SelectedGroupItem = new Item_groups { group_name = "Loose", stock_type = 1 };
+            groups.SaveGroup(ItemsGroupsViewModel.DBOperation.Create);
+            var bill = new PurchaseViewModel();
+            bill.onLoad();
+            AddLine(bill, Item("Rice", "Loose"), 1);
+            Assert.False(bill.ShowExpireDate);
+        }
+
+        [Fact]
         public void UnitsAreAddedChangedAndDeleted()
         {
             TestCompany.Create();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -201,6 +202,68 @@ namespace InventoryPlus.Tests
                 Assert.Equal(2, Rows<long>("select bill_no from Sales_header").Single());
                 Assert.Equal(0, Rows<long>("select (select count(*) from Sales_invoice where bill_no=1)+(select count(*) from cashbook)").Single());
                 Assert.False(vm.IsEdit);
+            });
+        }
+
+        [Fact]
+        public void AMissingBillLookedUpWhileABillIsOpenLeavesANewBill()
+        {
+            Run(() =>
+            {
+                NewCompany();
+                var vm = CreditBill(Buy("Rice", 10), 0, 63);
+                vm.Save(1);
+                vm.FindSale(1, Utility.Instance.LoginDate, "S");
+                vm.FindSale(7, Utility.Instance.LoginDate, "S");
+                Assert.Equal(2, vm.SelectedSalesHeader.bill_no);
+                Assert.Empty(vm.SalesInvoice);
+            });
+        }
+
+        [Fact]
+        public void DeletingABillLeavesTheBillOfTheSameNumberOnAnotherDay()
+        {
+            Run(() =>
+            {
+                NewCompany();
+                Items rice = Buy("Rice", 10);
+                var vm = NewBill();
+                AddLine(vm, rice, 1);
+                vm.SelectedSalesHeader.bill_dt = Utility.Instance.LoginDate.AddDays(-1);
+                vm.Save(1);
+                DBHelper.Instance.DbConnection.Execute("update defaults set salesbill_no=0");
+                vm = NewBill();
+                AddLine(vm, rice, 2);
+                vm.Save(1);
+
+                vm.FindSale(1, Utility.Instance.LoginDate, "S");
+                vm.Save(2);
+                Assert.Equal(new[] { 1m }, Rows<decimal>("select qty from Sales_invoice"));
+                Assert.Equal(1, Rows<long>("select count(*) from Sales_header").Single());
+            });
+        }
+
+        [Fact]
+        public void ABillWithPaiseIsSavedUnderACultureWithADecimalComma()
+        {
+            Run(() =>
+            {
+                NewCompany();
+                Items rice = Buy("Rice", 10);
+                var culture = CultureInfo.CurrentCulture;
+                try
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                    var vm = CreditBill(rice, 20, 43.5m);
+                    AddLine(vm, rice, 0.5m);
+                    vm.Save(1);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
+                Assert.Equal(new[] { 3m, 0.5m }, Rows<decimal>("select qty from Sales_invoice order by Id"));
+                Assert.Equal(new[] { 0.5m, 43.5m }, Rows<decimal>("select rounded_amt from Sales_header union all select debit from cashbook"));
             });
         }
 

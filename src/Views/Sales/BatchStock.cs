@@ -46,7 +46,7 @@ namespace InventoryPlus.Views.Sales
         {
             this.Language = XmlLanguage.GetLanguage(System.Threading.Thread.CurrentThread.CurrentCulture.IetfLanguageTag);
             grdBatchDetails.ItemsSource = stockItems;
-            if (Vm.DefaultSettings.barcode_enabled.Value) { grdBatchDetails.Columns[1].Header = LocalResources.LabelResources.Barcode; }
+            if (Vm.DefaultSettings.barcode_enabled == true) { grdBatchDetails.Columns[1].Header = LocalResources.LabelResources.Barcode; }
             this.KeyDown += new KeyEventHandler(BatchStock_KeyDown);
         }
 

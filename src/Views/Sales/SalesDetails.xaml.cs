@@ -88,7 +88,8 @@ namespace InventoryPlus.Views.Sales
 
         private void txtBillDate_DateTimeChanged(object sender, C1.WPF.DateTimeEditors.NullablePropertyChangedEventArgs<DateTime> e)
         {
-            Utility.Instance.LoginDate = txtBillDate.DateTime.Value.Date;
+            if (txtBillDate.DateTime.HasValue)
+                Utility.Instance.LoginDate = txtBillDate.DateTime.Value.Date;
         }
     }
 }
