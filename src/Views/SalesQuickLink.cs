@@ -123,6 +123,7 @@ namespace InventoryPlus.Views
                     break;
                 case System.Windows.Forms.DialogResult.Cancel:
                 default :                    
+                    Vm.SelectedSalesQuicklink.src = "";                    
                     break;
             }
         }
