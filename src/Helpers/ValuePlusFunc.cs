@@ -21,7 +21,7 @@ namespace InventoryPlus.Helpers
         #region Stock Value
         public static decimal getStockValueByItem(Items selectedItem)
         {
-            decimal stockValue = (decimal)DBHelper.Instance.DbConnection.ExecuteScalar<long>(string.Format(SQLHelper.SQL_Item_Stockvalue, selectedItem.Id));
+            decimal stockValue = (decimal)DBHelper.Instance.DbConnection.ExecuteScalar<decimal>(string.Format(SQLHelper.SQL_Item_Stockvalue, selectedItem.Id));
             return stockValue;
         }
 

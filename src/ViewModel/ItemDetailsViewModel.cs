@@ -140,6 +140,7 @@ namespace InventoryPlus.ViewModel
 
         public void GetStockInfo(Items SelectedItem)
         {
+            BatchWiseStock = new ObservableCollection<Purchase_invoice>();
             if (_SelectedItem.gpname != null)
             {
                 var _ItemGroup = ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == SelectedItem.gpname.ToUpper().Trim()).FirstOrDefault();

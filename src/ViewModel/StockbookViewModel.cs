@@ -140,27 +140,27 @@ namespace InventoryPlus.ViewModel
         {
             Action<object> loadTheCollection = (obj) =>
             {
-                CustomerColl = new List<Heads>();
+                List<Heads> customers = new List<Heads>();
                 TradersViewModel tvm = new TradersViewModel();
                 tvm.UserType = Utility.UserTypes.Trader;
                 tvm.onLoad();
 
-                CustomerColl.AddRange(tvm.TranderColl);
+                customers.AddRange(tvm.TranderColl);
 
                 tvm.UserType = Utility.UserTypes.Customer;
                 tvm.onLoad();
 
-                CustomerColl.AddRange(tvm.TranderColl);
+                customers.AddRange(tvm.TranderColl);
 
-                if (CustomerColl.Count > 0)
+                if (customers.Count > 0)
                 {
-                    CustomerColl.ForEach(s =>
+                    customers.ForEach(s =>
                     {
                         s.name = (s.name == null || s.name.Trim().Length == 0) ? s.head : s.name;
                     });
                 }
 
-                RaisePropertyChanged("CustomerColl");
+                CustomerColl = customers;
             };
 
             Task task1 = new Task(loadTheCollection, "LoadCustomerAsync");
@@ -301,10 +301,10 @@ namespace InventoryPlus.ViewModel
 
             var cn = DBHelper.Instance.DbConnection;
 
-            string query = "select Head_Id  from  Purchase_invoice where Item_Id=" + Item.ToString() + " and bill_no = @BillNo"
-                + " and date(bill_dt)=date('" + BillDate.ConvertToDbStringDateOnly() + "') and qty=" + qty.ToString() + "  limit 1";
+            string query = "select Head_Id  from  Purchase_invoice where Item_Id=@Item and bill_no = @BillNo"
+                + " and date(bill_dt)=date(@BillDate) and qty=@qty  limit 1";
 
-            long? retVal = cn.ExecuteScalar<long?>(query, new { BillNo }, null, null, null);
+            long? retVal = cn.ExecuteScalar<long?>(query, new { Item, BillNo, BillDate = BillDate.ConvertToDbStringDateOnly(), qty }, null, null, null);
 
             return retVal;
         }

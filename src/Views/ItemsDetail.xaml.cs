@@ -146,7 +146,7 @@ namespace InventoryPlus.Views
         {            
             this.grdBatch.EndEditRow(true);           
 
-           if(Vm.SelectedItem.name == null)
+           if(Vm.SelectedItem.name == null || cmbItemGroups.SelectedValue == null)
                return;
            if (!Utility.Instance.GrantAccess(Utility.AccessRights.MasterEntryContributor))
            {

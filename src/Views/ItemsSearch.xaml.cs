@@ -57,7 +57,7 @@ namespace InventoryPlus.Views
             // Any key pressed while focus is outside a C1 text box sends focus back to the search
             // box, so typing anywhere in the window goes into the filter. Keys already marked
             // handled, such as the search box's Return and Down, are skipped.
-            if (focusedControl.GetType().ToString() != "C1.WPF.C1TextBoxBase" && e.Handled == false)
+            if (focusedControl != null && focusedControl.GetType().ToString() != "C1.WPF.C1TextBoxBase" && e.Handled == false)
                 txtSearch.Focus();
 
         }

@@ -178,6 +178,14 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void TheStockValueOfAnItemKeepsItsFraction()
+        {
+            TestCompany.Create();
+            var soap = Item("Soap", "General", 1.1m);
+            Assert.Equal(1.1m * 12, ValuePlusFunc.getStockValueByItem(soap));
+        }
+
+        [Fact]
         public void APurchaseBillIsSavedLoadedAndDeleted()
         {
             TestCompany.Create();

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Xml.Linq;
 using Business.Entities.Entities;
 using Dapper;
@@ -126,6 +129,39 @@ namespace InventoryPlus.Tests
             vm.GetAllInvoice(string.Format(period, "") + " and type='P'", "P");
             var line = Assert.Single(vm.InvoiceColl);
             Assert.Equal(9, vm.getHeadFromPurchase(line.purchase_no, line.bill_dt.Value, line.Item_Id, line.qty));
+        }
+
+        [Fact]
+        public void ThePurchasePartyIsFoundForAFractionalQuantityUnderADecimalComma()
+        {
+            CompanyWithMovements();
+            DBHelper.Instance.DbConnection.Execute("update Purchase_invoice set qty=2.5 where bill_no='R1'");
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(9, new StockbookViewModel().getHeadFromPurchase("R1", new DateTime(2026, 5, 15), 1, 2.5m));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void TheStockBookPartyListIsPublishedOnlyWhenFilled()
+        {
+            CompanyWithMovements();
+            var vm = new StockbookViewModel();
+            SpinWait.SpinUntil(() => vm.CustomerColl != null && vm.CustomerColl.Count == 2, 10000);
+            var counts = new ConcurrentQueue<int>();
+            vm.PropertyChanged += (s, e) => { if (e.PropertyName == "CustomerColl") counts.Enqueue(vm.CustomerColl.Count); };
+            var before = vm.CustomerColl;
+
+            vm.LoadAllParty();
+
+            Assert.True(SpinWait.SpinUntil(() => vm.CustomerColl != before && vm.CustomerColl.Count == 2, 10000));
+            Assert.DoesNotContain(0, counts);
         }
 
         [Fact]
