@@ -370,7 +370,7 @@ namespace InventoryPlus.Helpers
             }
             else
             {
-                sql.AppendLine(string.Format("select sum(credit) as credit, sum(debit) as debit from ( " + SQLHelper.SQLInvoiceSplTransaction + " ) ", Id, Utility.Instance.FyearStart.ConvertToDbStringDateOnly(),
+                sql.AppendLine(string.Format("select sum(case vratype when 'R' then debit when 'C' then 0 else credit end) as credit, sum(case vratype when 'R' then 0 when 'C' then credit else debit end) as debit from ( " + SQLHelper.SQLInvoiceSplTransaction + " ) ", Id, Utility.Instance.FyearStart.ConvertToDbStringDateOnly(),
                    fromDate.Date.AddDays(-1).ConvertToDbStringDateOnly()));
                 var OB = DBHelper.Instance.DbConnection.Query<cashbook>(sql.ToString()).FirstOrDefault();
                 OB.date = fromDate.Date;

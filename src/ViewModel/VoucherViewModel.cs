@@ -235,22 +235,23 @@ namespace InventoryPlus.ViewModel
                 var exist = conn.Query<long>("select count(*) from cashbook where vrano=@vrano and vratype=@vratype",
                                 new { vrano = Header.vrano, vratype = type.Trim() }).ToArray()[0];
                 IDbTransaction dbTransaction = conn.BeginTransaction();
+                cashbook summary = null;
                 try
                 {
 
                     if (exist > 0)
                     {
                         conn.Execute("delete from  cashbook where vrano=@vrano and vratype=@vratype",
-                            new { vrano = Header.vrano, vratype = type });
+                            new { vrano = Header.vrano, vratype = type }, dbTransaction);
                     }
 
                     if (type == "R")
                     {
                         if (exist == 0)
                         {
-                            Header.vrano = (conn.Query<long?>("select max(receiptno) from defaults", null, null, true, null, null)).ToArray()[0].ToString();
+                            Header.vrano = (conn.Query<long?>("select max(receiptno) from defaults", null, dbTransaction, true, null, null)).ToArray()[0].ToString();
                         }
-                        Voucher.Add(new cashbook()
+                        Voucher.Add(summary = new cashbook()
                         {
                             Head_Id = Header.Head_Id,
                             vrano = Header.vrano,
@@ -272,16 +273,16 @@ namespace InventoryPlus.ViewModel
                         });
                         if (exist == 0)
                         {
-                            conn.Query("UPDATE [defaults] SET receiptno = @newVrano ", new { newVrano = Convert.ToInt32(Header.vrano) + 1 }, null, true, null, null);
+                            conn.Query("UPDATE [defaults] SET receiptno = @newVrano ", new { newVrano = Convert.ToInt32(Header.vrano) + 1 }, dbTransaction, true, null, null);
                         }
                     }
                     if (type == "P")
                     {
                         if (exist == 0)
                         {
-                            Header.vrano = (conn.Query<long?>("select max(paymentno) from defaults", null, null, true, null, null)).ToArray()[0].ToString();
+                            Header.vrano = (conn.Query<long?>("select max(paymentno) from defaults", null, dbTransaction, true, null, null)).ToArray()[0].ToString();
                         }
-                        Voucher.Add(new cashbook()
+                        Voucher.Add(summary = new cashbook()
                         {
                             Head_Id = Header.Head_Id,
                             vrano = Header.vrano,
@@ -303,12 +304,12 @@ namespace InventoryPlus.ViewModel
                         });
                         if (exist == 0)
                         {
-                            conn.Query("UPDATE [defaults] SET paymentno = @newVrano ", new { newVrano = Convert.ToInt32(Header.vrano) + 1 }, null, true, null, null);
+                            conn.Query("UPDATE [defaults] SET paymentno = @newVrano ", new { newVrano = Convert.ToInt32(Header.vrano) + 1 }, dbTransaction, true, null, null);
                         }
                     }
                     foreach (cashbook item in Voucher)
                     {
-                        conn.Insert(item);
+                        conn.Insert(item, dbTransaction);
                     }
                     dbTransaction.Commit();
                 }
@@ -320,6 +321,7 @@ namespace InventoryPlus.ViewModel
                 finally
                 {
                     if (dbTransaction != null) dbTransaction.Dispose();
+                    Voucher.Remove(summary);
                 }
                 Print(type);
                 onLoad(type);
@@ -334,11 +336,11 @@ namespace InventoryPlus.ViewModel
                     if (exist > 0)
                     {
                         conn.Execute("delete from  cashbook where vrano=@vrano and vratype=@vratype",
-                            new { vrano = Header.vrano, vratype = type });
+                            new { vrano = Header.vrano, vratype = type }, dbTransaction);
                     }
                     else
                     {
-                        Header.vrano = (conn.Query<long?>("select max(adjno) from defaults", null, null, true, null, null)).ToArray()[0].ToString();
+                        Header.vrano = (conn.Query<long?>("select max(adjno) from defaults", null, dbTransaction, true, null, null)).ToArray()[0].ToString();
                     }
                     Adjustment.ToList().ForEach(s =>
                     {
@@ -352,11 +354,11 @@ namespace InventoryPlus.ViewModel
                     });
                     foreach (cashbook item in Adjustment)
                     {
-                        conn.Insert(item);
+                        conn.Insert(item, dbTransaction);
                     }
                     if (exist == 0)
                     {
-                        conn.Query("UPDATE [defaults] SET adjno = @newVrano ", new { newVrano = Convert.ToInt32(Header.vrano) + 1 }, null, true, null, null);
+                        conn.Query("UPDATE [defaults] SET adjno = @newVrano ", new { newVrano = Convert.ToInt32(Header.vrano) + 1 }, dbTransaction, true, null, null);
                     }
                     dbTransaction.Commit();
                 }

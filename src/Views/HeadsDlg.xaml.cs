@@ -61,7 +61,7 @@ namespace InventoryPlus.Views
 
         private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
-            if (Vm.SelectedItem == null) return;
+            if (Vm.SelectedItem == null || Vm.SelectedItem.Id == 0) return;
             if (!Utility.Instance.GrantAccess(Utility.AccessRights.MasterEntryContributor))
             {
                 MessageBox.Show(LocalResources.MessageResources.User_access_Denied, LocalResources.MessageResources.Access_denied, MessageBoxButton.OK, MessageBoxImage.Asterisk);

@@ -5,8 +5,8 @@
  * Delete and RecordCount. Table = class name; key = the property marked [Key], else the one named Id.
  * Columns = public read/write properties of simple types (value types, string, byte[]) that carry no
  * [NotMapped] attribute (Dapper.NotMappedAttribute below, or any attribute of that name).
- * No transaction is passed: statements run on the connection as it is (System.Data.SQLite keeps an
- * open transaction per connection).
+ * Insert takes the open transaction as the library's does; the other methods run on the connection
+ * as it is (System.Data.SQLite keeps an open transaction per connection).
  */
 using System;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ namespace Dapper
         }
 
         /// <summary>Inserts the entity, leaving out a key that is 0/null so SQLite assigns it; returns the new rowid and sets it on the entity.</summary>
-        public static int? Insert<TEntity>(this IDbConnection connection, TEntity entityToInsert)
+        public static int? Insert<TEntity>(this IDbConnection connection, TEntity entityToInsert, IDbTransaction transaction = null)
         {
             var type = entityToInsert.GetType();
             var key = Key(type, false);
@@ -60,8 +60,8 @@ namespace Dapper
             var skipKey = key != null && (keyValue == null || (keyValue.GetType().IsValueType && keyValue.Equals(Activator.CreateInstance(keyValue.GetType()))));
             var cols = Columns(type).Where(p => !(skipKey && p == key)).ToList();
             connection.Execute("insert into " + Table(type) + " (" + string.Join(", ", cols.Select(p => "[" + p.Name + "]")) + ") values ("
-                + string.Join(", ", cols.Select(p => "@" + p.Name)) + ")", Params(entityToInsert, cols));
-            var id = connection.ExecuteScalar<long>("select last_insert_rowid()");
+                + string.Join(", ", cols.Select(p => "@" + p.Name)) + ")", Params(entityToInsert, cols), transaction);
+            var id = connection.ExecuteScalar<long>("select last_insert_rowid()", null, transaction);
             if (skipKey)
             {
                 var keyType = Nullable.GetUnderlyingType(key.PropertyType) ?? key.PropertyType;

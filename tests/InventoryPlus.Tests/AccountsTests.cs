@@ -119,6 +119,18 @@ namespace InventoryPlus.Tests
             Assert.False(vm.loadVoucher(1, "R"));
         }
 
+        [Fact]
+        public void AVoucherSavedAgainAfterItsPrintFailedIsPostedOnce()
+        {
+            var vm = OpenVoucherPage("R");
+            vm.Header.Head_Id = 1;
+            AddLine(vm, "R", 3, 100);
+            Save(vm, "R");
+            Save(vm, "R");
+
+            Assert.Equal(100, Rows("1", "R").Sum(s => s.debit));
+        }
+
         [Theory]
         [InlineData("rptVoucher.rdlc", "Party")]
         [InlineData("rptJournal.rdlc", "pinwords")]

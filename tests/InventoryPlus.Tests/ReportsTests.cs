@@ -72,6 +72,17 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void APurchaseHeadLedgerOpensWithEarlierReturnsAsCredits()
+        {
+            CompanyWithMovements();
+            var vm = new GeneralLedgerViewModel();
+
+            vm.GetAllLedgersDetails(new long[] { 2 }, new DateTime(2026, 5, 20), new DateTime(2026, 5, 31));
+
+            Assert.Equal(50 + 200 - 30, Assert.Single(vm.TransactionsColl).balance);
+        }
+
+        [Fact]
         public void StockBookGivesOpeningMovementsAndClosingWithBatchDetails()
         {
             var item = CompanyWithMovements();

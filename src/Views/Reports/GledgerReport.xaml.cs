@@ -229,7 +229,7 @@ namespace InventoryPlus.Views.Reports
         {
             this.chkFilterByParty.IsChecked = true;
             var head = cmbParty.SelectedItem as Heads;
-            if (head.Group_Id == 19 && head.Group_Id != null)
+            if (head != null && head.Group_Id == 19)
             {
                 return;
             }
