@@ -131,13 +131,14 @@ namespace InventoryPlus.Views
                 return;
             }
 
+            if (this.Vm.SelectedGroupItem != null && this.Vm.SelectedGroupItem.group_name != null && this.Vm.ItemsGroups.Where(s => s.Id != this.Vm.SelectedGroupItem.Id && s.group_name.Trim().ToUpper() == this.Vm.SelectedGroupItem.group_name.Trim().ToUpper()).Count() > 0)
+            {
+                MessageBox.Show(LocalResources.MessageResources.Group_already_exist, LocalResources.MessageResources.NotSaved);
+                return;
+
+            }
             if (this.Vm.SelectedGroupItem.Id > 0)
             {
-                if (this.Vm.SelectedGroupItem.group_name != null && this.Vm.ItemsGroups.Where(s => s.Id != this.Vm.SelectedGroupItem.Id && s.group_name.Trim().ToUpper() == this.Vm.SelectedGroupItem.group_name.Trim().ToUpper()).Count() > 0)
-                {
-                    MessageBox.Show(LocalResources.MessageResources.Group_already_exist, LocalResources.MessageResources.NotSaved);
-                    return;
-                }
                 if (MessageBox.Show(LocalResources.MessageResources.Do_you_want_to_Update_the_Group + " " + Vm.SelectedGroupItem.group_name, LocalResources.MessageResources.Message, System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                     return;
                 Vm.SaveGroup(ViewModel.ItemsGroupsViewModel.DBOperation.Edit);
@@ -147,12 +148,6 @@ namespace InventoryPlus.Views
 
 
 
-            if (this.Vm.SelectedGroupItem != null && this.Vm.SelectedGroupItem.group_name != null && this.Vm.ItemsGroups.Where(s => s.group_name.Trim().ToUpper() == this.Vm.SelectedGroupItem.group_name.Trim().ToUpper()).Count() > 0)
-            {
-                MessageBox.Show(LocalResources.MessageResources.Group_already_exist, LocalResources.MessageResources.NotSaved);
-                return;
-
-            }
             if (MessageBox.Show(LocalResources.MessageResources.Do_you_want_to_Create_the_Group +" " + Vm.SelectedGroupItem.group_name, LocalResources.MessageResources.Message, System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
             Vm.SaveGroup(ViewModel.ItemsGroupsViewModel.DBOperation.Create);
