@@ -426,7 +426,7 @@ namespace InventoryPlus.Views
                     selectedPurchaseItm.qty = selectedItem.purchase_unit;
                 }
                 Item_groups selectedItemGroup = Utility.Instance.ItemsGroups.Where(s => s.group_name == selectedItem.gpname).FirstOrDefault();
-                if ((selectedItemGroup != null && (selectedItemGroup.stock_type == 2)))
+                if ((selectedItemGroup != null && (selectedItemGroup.stock_type == (int)Utility.StockType.Batch)))
                 {
                     grdPurchase.CurrentColumn = grdPurchase.Columns[2];
                     if (selectedItemGroup.show_expiredt==true)

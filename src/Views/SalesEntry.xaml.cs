@@ -216,7 +216,7 @@ namespace InventoryPlus.Views
             var stockType=Libra.Utility.Instance.ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == selectedItem.gpname.ToUpper().Trim()).FirstOrDefault();
             selectedItem.stock_type = stockType.stock_type;
 
-            if (stockType.stock_type == 2)
+            if (stockType.stock_type == (int)Libra.Utility.StockType.Batch)
             {
                 //Open Stock in hand form
                 List<Stock_List> stockItems = Helpers.ValuePlusFunc.getStockByBatch(selectedItem, Vm.SalesInvoice.Where(s => s.IsNewEntry).ToList());
@@ -270,7 +270,7 @@ namespace InventoryPlus.Views
                 Vm.CalculateItemAmount(item1);
                 Vm.CalcualteTotalAmount();
             }
-            else if (stockType.stock_type == 1)
+            else if (stockType.stock_type == (int)Libra.Utility.StockType.Quantity)
             {
                 decimal inHandStock = Helpers.ValuePlusFunc.getStockByQty(selectedItem);
 
@@ -306,7 +306,7 @@ namespace InventoryPlus.Views
                 Vm.CalculateItemAmount(item1);
                 Vm.CalcualteTotalAmount();
             }
-            else if (stockType.stock_type == 3)
+            else if (stockType.stock_type == (int)Libra.Utility.StockType.None)
             {
                 selectedItem.qty = 1;
                 Sales_invoice item1 = addItem(selectedItem);
@@ -322,7 +322,7 @@ namespace InventoryPlus.Views
             var stockType = Libra.Utility.Instance.ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == selectedItem.gpname.ToUpper().Trim()).FirstOrDefault();
             selectedItem.stock_type = stockType.stock_type;
 
-            if (stockType.stock_type == 2)
+            if (stockType.stock_type == (int)Libra.Utility.StockType.Batch)
             {
                 //Open Stock in hand form
                 List<Stock_List> stockItems = Helpers.ValuePlusFunc.getBatchInSalesInvoice(selectedItem);
@@ -352,14 +352,14 @@ namespace InventoryPlus.Views
                 Vm.CalculateItemAmount(item1);
                 Vm.CalcualteTotalAmount();
             }
-            else if (stockType.stock_type == 1)
+            else if (stockType.stock_type == (int)Libra.Utility.StockType.Quantity)
             {
                 selectedItem.qty = 1;
                 Sales_invoice item1 = addItem(selectedItem);
                 Vm.CalculateItemAmount(item1);
                 Vm.CalcualteTotalAmount();
             }
-            else if (stockType.stock_type == 3)
+            else if (stockType.stock_type == (int)Libra.Utility.StockType.None)
             {
                 selectedItem.qty = 1;
                 Sales_invoice item1 = addItem(selectedItem);
