@@ -864,7 +864,7 @@ namespace InventoryPlus.ViewModel
                 {
                     List<PrintSales_Bill> billdetails = getBillDetails();
 
-                    Task Task = new Task(obj =>
+                    Task printTask = new Task(obj =>
                     {
                         if (DefaultSettings.billprintpreview != null && DefaultSettings.billprintpreview == true)
                         {
@@ -915,11 +915,11 @@ namespace InventoryPlus.ViewModel
 
                     if (Library.Utility.Instance.DefaultSettings.billprintpreview == true)
                     {
-                        Task.RunSynchronously();
+                        printTask.RunSynchronously();
                     }
                     else
                     {
-                        Task.Start();
+                        printTask.Start();
                     }
 
 

@@ -40,8 +40,8 @@ namespace InventoryPlus.Views
         {
             this.Language = System.Windows.Markup.XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag);
             
-            var column0 = grdSales.Columns["Item_Name"];
-            column0.SetAggregateFunctions(new DataGridAggregatesCollection
+            var itemNameColumn = grdSales.Columns["Item_Name"];
+            itemNameColumn.SetAggregateFunctions(new DataGridAggregatesCollection
                                         {
                                             new DataGridAggregateCount()
                                             {
@@ -49,8 +49,8 @@ namespace InventoryPlus.Views
                                             },
                                         });
 
-            var column7 = grdSales.Columns["qty"];
-            column7.SetAggregateFunctions(new DataGridAggregatesCollection
+            var qtyColumn = grdSales.Columns["qty"];
+            qtyColumn.SetAggregateFunctions(new DataGridAggregatesCollection
                                         {
                                             new DataGridAggregateSum()
                                             {
@@ -213,10 +213,10 @@ namespace InventoryPlus.Views
         private bool ItemStockValidate(Items selectedItem)
         {
             selectedItem = Vm.getItem(selectedItem.Id);
-            var stockType=Libra.Utility.Instance.ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == selectedItem.gpname.ToUpper().Trim()).FirstOrDefault();
-            selectedItem.stock_type = stockType.stock_type;
+            var itemGroup=Libra.Utility.Instance.ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == selectedItem.gpname.ToUpper().Trim()).FirstOrDefault();
+            selectedItem.stock_type = itemGroup.stock_type;
 
-            if (stockType.stock_type == (int)Libra.Utility.StockType.Batch)
+            if (itemGroup.stock_type == (int)Libra.Utility.StockType.Batch)
             {
                 //Open Stock in hand form
                 List<Stock_List> stockItems = Helpers.ValuePlusFunc.getStockByBatch(selectedItem, Vm.SalesInvoice.Where(s => s.IsNewEntry).ToList());
@@ -270,7 +270,7 @@ namespace InventoryPlus.Views
                 Vm.CalculateItemAmount(item1);
                 Vm.CalcualteTotalAmount();
             }
-            else if (stockType.stock_type == (int)Libra.Utility.StockType.Quantity)
+            else if (itemGroup.stock_type == (int)Libra.Utility.StockType.Quantity)
             {
                 decimal inHandStock = Helpers.ValuePlusFunc.getStockByQty(selectedItem);
 
@@ -306,7 +306,7 @@ namespace InventoryPlus.Views
                 Vm.CalculateItemAmount(item1);
                 Vm.CalcualteTotalAmount();
             }
-            else if (stockType.stock_type == (int)Libra.Utility.StockType.None)
+            else if (itemGroup.stock_type == (int)Libra.Utility.StockType.None)
             {
                 selectedItem.qty = 1;
                 Sales_invoice item1 = addItem(selectedItem);
@@ -319,10 +319,10 @@ namespace InventoryPlus.Views
         }
         private bool ItemSalesReturnValidate(Items selectedItem)
         {
-            var stockType = Libra.Utility.Instance.ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == selectedItem.gpname.ToUpper().Trim()).FirstOrDefault();
-            selectedItem.stock_type = stockType.stock_type;
+            var itemGroup = Libra.Utility.Instance.ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == selectedItem.gpname.ToUpper().Trim()).FirstOrDefault();
+            selectedItem.stock_type = itemGroup.stock_type;
 
-            if (stockType.stock_type == (int)Libra.Utility.StockType.Batch)
+            if (itemGroup.stock_type == (int)Libra.Utility.StockType.Batch)
             {
                 //Open Stock in hand form
                 List<Stock_List> stockItems = Helpers.ValuePlusFunc.getBatchInSalesInvoice(selectedItem);
@@ -352,14 +352,14 @@ namespace InventoryPlus.Views
                 Vm.CalculateItemAmount(item1);
                 Vm.CalcualteTotalAmount();
             }
-            else if (stockType.stock_type == (int)Libra.Utility.StockType.Quantity)
+            else if (itemGroup.stock_type == (int)Libra.Utility.StockType.Quantity)
             {
                 selectedItem.qty = 1;
                 Sales_invoice item1 = addItem(selectedItem);
                 Vm.CalculateItemAmount(item1);
                 Vm.CalcualteTotalAmount();
             }
-            else if (stockType.stock_type == (int)Libra.Utility.StockType.None)
+            else if (itemGroup.stock_type == (int)Libra.Utility.StockType.None)
             {
                 selectedItem.qty = 1;
                 Sales_invoice item1 = addItem(selectedItem);
@@ -653,10 +653,10 @@ namespace InventoryPlus.Views
                     if (grdSales.CurrentColumn.Index == 3 || grdSales.CurrentColumn.Index == 4 || grdSales.CurrentColumn.Index == 5)
                     {
                       
-                        int currentColumnIndex = grdSales.CurrentRow.Index;
+                        int currentRowIndex = grdSales.CurrentRow.Index;
                         grdSales.EndEdit();
                         e.Handled = true;
-                        var item = Vm.SalesInvoice[currentColumnIndex];
+                        var item = Vm.SalesInvoice[currentRowIndex];
 
 
                         if (grdSales.CurrentColumn.Index == 5)

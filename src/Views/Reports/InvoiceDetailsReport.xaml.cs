@@ -194,8 +194,8 @@ namespace InventoryPlus.Views.Reports
                             type = Library.Utility.Instance.PurchaseReturnType;
                             p.rbtnPurchaseReturn.IsChecked = true;
                         }
-                        var HeaderId=Vm.getHeadFromPurchase(item.purchase_no, item.bill_dt.Value, item.Item_Id, item.qty);
-                        p.Vm.SelectedTrader = p.Vm.TranderColl.Where(s => s.Id == HeaderId).FirstOrDefault();
+                        var headId=Vm.getHeadFromPurchase(item.purchase_no, item.bill_dt.Value, item.Item_Id, item.qty);
+                        p.Vm.SelectedTrader = p.Vm.TranderColl.Where(s => s.Id == headId).FirstOrDefault();
                         p.Vm.SelectedPurchaseHeader.bill_dt = item.bill_dt.Value.Date;
                         p.Vm.SelectedPurchaseHeader.type = type;
                         p.Vm.SelectedPurchaseHeader.bill_no = item.purchase_no;
