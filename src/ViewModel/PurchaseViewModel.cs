@@ -213,8 +213,7 @@ namespace InventoryPlus.ViewModel
         public bool ValidateBatchNumberItem()
         {
             var invItm = PurchaseInvoice[SelectedIndex];
-            Purchase_invoice pInv = null;
-            pInv = DBHelper.Instance.DbConnection.GetList<Purchase_invoice>(new { Item_Id = invItm.Item_Id, batch_no = invItm.batch_no }).FirstOrDefault();
+            Purchase_invoice pInv = DBHelper.Instance.DbConnection.GetList<Purchase_invoice>(new { Item_Id = invItm.Item_Id, batch_no = invItm.batch_no }).FirstOrDefault();
             if (pInv != null)
             {
                 invItm.lc = pInv.lc;

@@ -459,8 +459,7 @@ namespace InventoryPlus.ViewModel
         #region Items
         public Items getItem(long Id)
         {
-            Items itm = DBHelper.Instance.DbConnection.Get<Items>(Id);
-            return itm;
+            return DBHelper.Instance.DbConnection.Get<Items>(Id);
         }
 
         #endregion
@@ -580,8 +579,7 @@ namespace InventoryPlus.ViewModel
 
             var userRecord = SimpleCRUD.GetList<Users>(DBHelper.Instance.DbConnection);
 
-            List<Sales_header> SalesHeaderColl = new List<Sales_header>();
-            SalesHeaderColl = SimpleCRUD.GetList<Sales_header>(DBHelper.Instance.DbConnection, "where " + condition + " and type='" + this.SalesType + "'   order by bill_no desc limit " + displayTotalTransactions + " ").ToList();
+            List<Sales_header> SalesHeaderColl = SimpleCRUD.GetList<Sales_header>(DBHelper.Instance.DbConnection, "where " + condition + " and type='" + this.SalesType + "'   order by bill_no desc limit " + displayTotalTransactions + " ").ToList();
 
             foreach (Sales_header itm in SalesHeaderColl)
             {
@@ -598,8 +596,7 @@ namespace InventoryPlus.ViewModel
 
                 if (loadChild)
                 {
-                    List<Sales_invoice> invc = new List<Sales_invoice>();
-                    invc = SimpleCRUD.GetList<Sales_invoice>(DBHelper.Instance.DbConnection, new { bill_no = itm.bill_no, bill_dt = itm.bill_dt, type = itm.type }).ToList();
+                    List<Sales_invoice> invc = SimpleCRUD.GetList<Sales_invoice>(DBHelper.Instance.DbConnection, new { bill_no = itm.bill_no, bill_dt = itm.bill_dt, type = itm.type }).ToList();
                     if (invc.Count > 0)
                     {
                         itm.Sales_invoice = invc;

@@ -236,10 +236,8 @@ namespace InventoryPlus.Views
 
         public void TotalPurchaseDetailsControlClear()
         {
-            decimal? colAm = 0;
-            decimal? colVat = 0;
-            txtTotalAmount.Value = colAm.HasValue ? Convert.ToInt64(colAm.Value) : 0;
-            txtVatAmt.Value = colVat.HasValue ? Convert.ToInt64(colVat.Value) : 0;
+            txtTotalAmount.Value = 0;
+            txtVatAmt.Value = 0;
 
             txtNetAmount.Value = txtTotalAmount.Value + txtVatAmt.Value + txtAddOthers.Value - txtLessOthers.Value;
             btnSave.IsEnabled = false;

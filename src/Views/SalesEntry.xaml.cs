@@ -170,8 +170,7 @@ namespace InventoryPlus.Views
         {
             UiServices.SetBusyState();
 
-            Items selectedItem = null;
-            selectedItem = Libra.Utility.Instance.ItemsColl.Where(s => s.name == ItemName || s.alias == ItemName).FirstOrDefault();
+            Items selectedItem = Libra.Utility.Instance.ItemsColl.Where(s => s.name == ItemName || s.alias == ItemName).FirstOrDefault();
 
             if (selectedItem != null)
             {
@@ -274,7 +273,7 @@ namespace InventoryPlus.Views
             {
                 decimal inHandStock = Helpers.ValuePlusFunc.getStockByQty(selectedItem);
 
-                inHandStock = inHandStock - (decimal)(from s in Vm.SalesInvoice where s.IsNewEntry == true && s.Item_Id == selectedItem.Id select s.qty).Sum();
+                inHandStock = inHandStock - (from s in Vm.SalesInvoice where s.IsNewEntry == true && s.Item_Id == selectedItem.Id select s.qty).Sum();
                 selectedItem.qty = inHandStock;
 
                 if (inHandStock <= 0)

@@ -98,8 +98,7 @@ namespace InventoryPlus.Views.Reports
         {
             UiServices.SetBusyState();
             string filter = "All";
-            String strCondition = "";
-            strCondition = " date({0}bill_dt)>=date('" + this.txtFromDate.DateTime.Value.ToString("yyyy-MM-dd") + "') and date({0}bill_dt)<=date('" + this.txtToDate.DateTime.Value.ToString("yyyy-MM-dd") + "') ";
+            String strCondition = " date({0}bill_dt)>=date('" + this.txtFromDate.DateTime.Value.ToString("yyyy-MM-dd") + "') and date({0}bill_dt)<=date('" + this.txtToDate.DateTime.Value.ToString("yyyy-MM-dd") + "') ";
             if (chkSelectedItem.IsChecked == true && cmbItems.SelectedValue != null)
             {
                 if (strCondition.Length > 0)
