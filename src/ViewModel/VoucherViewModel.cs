@@ -43,13 +43,13 @@ namespace InventoryPlus.ViewModel
             }
         }
 
-        ObservableCollection<cashbook> _Vourcher;
+        ObservableCollection<cashbook> _Voucher;
         public ObservableCollection<cashbook> Voucher
         {
-            get { return _Vourcher; }
+            get { return _Voucher; }
             set
             {
-                _Vourcher = value;
+                _Voucher = value;
                 RaisePropertyChanged("Voucher");
             }
         }
@@ -213,7 +213,7 @@ namespace InventoryPlus.ViewModel
                 return false;
             }
         }
-        public void AddNewVourcher(string type)
+        public void AddNewVoucher(string type)
         {
             if (type == "R" || type == "P")
             {

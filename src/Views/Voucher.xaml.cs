@@ -20,10 +20,10 @@ namespace InventoryPlus.Views
         public Voucher()
         {
             InitializeComponent();
-            Loaded += new RoutedEventHandler(Payment_Loaded);
+            Loaded += new RoutedEventHandler(Voucher_Loaded);
         }
 
-        void Payment_Loaded(object sender, RoutedEventArgs e)
+        void Voucher_Loaded(object sender, RoutedEventArgs e)
         {
             Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag);
             txtDate.MinDate = Utility.Instance.FyearStart;
@@ -81,7 +81,7 @@ namespace InventoryPlus.Views
             {
                 if (Vm.Voucher.Count == 0 || Vm.Voucher[Vm.Voucher.Count - 1].Head_Id != 0)
                 {
-                    Vm.AddNewVourcher(Type);
+                    Vm.AddNewVoucher(Type);
                     grdVoucher.SelectedIndex = Vm.Voucher.Count - 1;
                     grdVoucher.CurrentCell = this.grdVoucher[Vm.Voucher.Count - 1, 0];
                     grdVoucher.BeginEdit();
@@ -99,7 +99,7 @@ namespace InventoryPlus.Views
             {
                 if (Vm.Adjustment.Count == 0 || Vm.Adjustment[Vm.Adjustment.Count - 1].Head_Id != 0)
                 {
-                    Vm.AddNewVourcher(Type);
+                    Vm.AddNewVoucher(Type);
                     grdJournal.SelectedIndex = Vm.Adjustment.Count - 1;
                     grdJournal.CurrentCell = this.grdJournal[Vm.Adjustment.Count - 1, 0];
                     grdJournal.BeginEdit();

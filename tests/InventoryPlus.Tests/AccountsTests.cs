@@ -24,7 +24,7 @@ namespace InventoryPlus.Tests
 
         private static void AddLine(VoucherViewModel vm, string type, long head, decimal amount, decimal debit = 0, decimal credit = 0)
         {
-            vm.AddNewVourcher(type);
+            vm.AddNewVoucher(type);
             var line = type == "J" ? vm.Adjustment.Last() : vm.Voucher.Last();
             line.Head_Id = head;
             line.balance = amount;
