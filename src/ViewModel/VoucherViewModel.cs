@@ -313,7 +313,7 @@ namespace InventoryPlus.ViewModel
                     }
                     dbTransaction.Commit();
                 }
-                catch (Exception ex)
+                catch
                 {
                     dbTransaction.Rollback();
                     throw;
@@ -347,7 +347,6 @@ namespace InventoryPlus.ViewModel
                         s.vrano = Header.vrano;
                         s.vratype = type;
                         s.date = Header.date;
-                        s.vratype = "J";
                         s.modifiedBy = Utility.Instance.Identity.Id;
                         s.modifiedOn = DateTime.Now;
                         s.Id = 0;
@@ -362,7 +361,7 @@ namespace InventoryPlus.ViewModel
                     }
                     dbTransaction.Commit();
                 }
-                catch (Exception ex)
+                catch
                 {
                     dbTransaction.Rollback();
                     throw;
@@ -380,18 +379,9 @@ namespace InventoryPlus.ViewModel
         public void Delete(long Number, string type)
         {
             IDbConnection conn = DBHelper.Instance.DbConnection;
-            try
-            {
-                conn.Execute("delete from  cashbook where vrano=@vrano and vratype=@vratype",
-                    new { vrano = Header.vrano, vratype = type });
-                onLoad(type);
-            }
-            catch (Exception ex)
-            {
-                throw;
-            }
-
-
+            conn.Execute("delete from  cashbook where vrano=@vrano and vratype=@vratype",
+                new { vrano = Header.vrano, vratype = type });
+            onLoad(type);
         }
 
         public void Print(String type)
@@ -428,7 +418,7 @@ namespace InventoryPlus.ViewModel
                 Stream rs;
                 if (System.IO.File.Exists(System.Windows.Forms.Application.StartupPath + @"\Reports\" + rptName))
                 {
-                    rs = (Stream)System.IO.File.OpenRead(System.Windows.Forms.Application.StartupPath + @"\Reports\" + rptName);
+                    rs = System.IO.File.OpenRead(System.Windows.Forms.Application.StartupPath + @"\Reports\" + rptName);
                 }
                 else
                 {
@@ -459,7 +449,7 @@ namespace InventoryPlus.ViewModel
                 Stream rs;
                 if (System.IO.File.Exists(System.Windows.Forms.Application.StartupPath + @"\Reports\" + rptName))
                 {
-                    rs = (Stream)System.IO.File.OpenRead(System.Windows.Forms.Application.StartupPath + @"\Reports\" + rptName);
+                    rs = System.IO.File.OpenRead(System.Windows.Forms.Application.StartupPath + @"\Reports\" + rptName);
                 }
                 else
                 {
@@ -494,9 +484,6 @@ namespace InventoryPlus.ViewModel
 
                 _rdlcPrinter.Refresh();
                 _rdlcPrinter.Print();
-                _rdlcPrinter = null;
-                report = null;
-                rs = null;
             }
         }
     }

@@ -189,7 +189,7 @@ namespace InventoryPlus.Views
                 }
                 decimal? crSum = Vm.Adjustment.Sum(s => s.credit);
                 decimal? drSum = Vm.Adjustment.Sum(s => s.debit);
-                if (crSum != drSum || crSum != drSum)
+                if (crSum != drSum)
                 {
                     MessageBox.Show(MessageResources.Journal_Entry_Not_Tallyed, MessageResources.NotSaved, MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
@@ -388,7 +388,6 @@ namespace InventoryPlus.Views
                         return;
                     }
                 }
-                mygrid = null;
                 AddNewItem();
             }
         }
