@@ -25,12 +25,12 @@ namespace InventoryPlus.ViewModel
 {
     public class GeneralLedgerViewModel : ViewModelBase
     {
-        private List<Entities.Heads> _HeadsCollColl;
+        private List<Entities.Heads> _HeadsColl;
 
         public List<Entities.Heads> HeadsColl
         {
-            get { return _HeadsCollColl; }
-            set { _HeadsCollColl = value; RaisePropertyChanged("HeadsColl"); }
+            get { return _HeadsColl; }
+            set { _HeadsColl = value; RaisePropertyChanged("HeadsColl"); }
         }
         private List<Entities.Heads_groups> _GroupColl;
 
@@ -81,15 +81,14 @@ namespace InventoryPlus.ViewModel
                     {
                         TransactionsCollFound.Where(s => s.vratype == "IP" && Library.Utility.Instance.LedgerExtractonFromTransactions.Any(val => s.Group_Id.Value.ToString().Contains(val))).ForEach(s => s.particular = "P. Inv No. " + s.vrano + ", Party: " + HeadsColl.Where(hds => hds.Id == s.Head_Id).FirstOrDefault().head);
                         TransactionsCollFound.Where(s => s.vratype == "IR" && Library.Utility.Instance.LedgerExtractonFromTransactions.Any(val => s.Group_Id.Value.ToString().Contains(val))).ForEach(s => s.particular = "P. R. Inv No. " + s.vrano + ", Party: " + HeadsColl.Where(hds => hds.Id == s.Head_Id).FirstOrDefault().head);
-                       TransactionsCollFound.Where(s => s.vratype == "S" && (string.IsNullOrEmpty(s.particular) || s.particular.Length == 0)).ForEach(s => s.particular = LabelResources.Sales_Bill_No + " " + s.vrano);
-                        TransactionsCollFound.Where(s => s.vratype == "C" && (string.IsNullOrEmpty(s.particular) || s.particular.Length == 0)).ForEach(s => s.particular = LabelResources.Sales_Return + " " + s.vrano);
+                       TransactionsCollFound.Where(s => s.vratype == "S" && string.IsNullOrEmpty(s.particular)).ForEach(s => s.particular = LabelResources.Sales_Bill_No + " " + s.vrano);
+                        TransactionsCollFound.Where(s => s.vratype == "C" && string.IsNullOrEmpty(s.particular)).ForEach(s => s.particular = LabelResources.Sales_Return + " " + s.vrano);
                         if (!IncludeAllZeroLedger && TransactionsCollFound.Count <= 1)
                         {
                             TransactionsCollFound = TransactionsCollFound.Where(s => s.debit != 0 || s.credit != 0 || s.balance != 0).ToList();
                         }
                         TransactionsColl.AddRange(TransactionsCollFound);
                     }
-                    TransactionsCollFound = null;
                 }
                 if (ShowOnlyBalance)
                 {
@@ -106,7 +105,6 @@ namespace InventoryPlus.ViewModel
                             continue;
                     }
                     TransactionsColl.Add(item);
-                    item = null;
                 }
             }
         }
