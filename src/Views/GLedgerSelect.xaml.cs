@@ -64,20 +64,20 @@ namespace InventoryPlus.Views
         /// </summary>
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            var obCheckBok = sender as CheckBox;
+            var chk = sender as CheckBox;
 
             if (IsHead)
             {
                 // The cast in the loop requires the grid's ItemsSource to hold only Heads items.
                 foreach (Heads h in grdHeads.ItemsSource)
                 {
-                    h.IsSelected = obCheckBok.IsChecked.Value;
+                    h.IsSelected = chk.IsChecked.Value;
                 }
             }
             else
             {
                 foreach (Heads_groups h in grdGroup.ItemsSource)
-                { h.IsSelected = obCheckBok.IsChecked.Value; }
+                { h.IsSelected = chk.IsChecked.Value; }
 
             }
         }
