@@ -86,7 +86,7 @@ namespace InventoryPlus.Views.Reports
         {
            
             grdledger.Columns["debit"].SetAggregateFunctions(new DataGridAggregatesCollection { 
-                     new DataGridAggregateSum(){ ResultFormat=" {0}" }}); ;
+                     new DataGridAggregateSum(){ ResultFormat=" {0}" }});
             grdledger.Columns["credit"].SetAggregateFunctions(new DataGridAggregatesCollection { 
                      new DataGridAggregateSum(){ ResultFormat=" {0}" }
             });
@@ -174,7 +174,7 @@ namespace InventoryPlus.Views.Reports
                 glSelect.grdGroup.Visibility = Visibility.Collapsed;
                 glSelect.ShowDialog();
                 chkAllFilterByLedger.IsChecked = true;
-                btnReconsile.IsEnabled = false;
+                btnReconcile.IsEnabled = false;
                 pnlReconcile.Visibility = Visibility.Collapsed;
                 grdledger.Visibility = Visibility.Visible;
             }
@@ -185,7 +185,7 @@ namespace InventoryPlus.Views.Reports
                 glSelect.grdHeads.Visibility = Visibility.Collapsed;
                 glSelect.ShowDialog();
                 this.chkFilterByGroup.IsChecked = true;
-                btnReconsile.IsEnabled = false;
+                btnReconcile.IsEnabled = false;
                 pnlReconcile.Visibility = Visibility.Collapsed;
                 grdledger.Visibility = Visibility.Visible;
                 
@@ -229,11 +229,11 @@ namespace InventoryPlus.Views.Reports
         {
             this.chkFilterByParty.IsChecked = true;
             var head = cmbParty.SelectedItem as Heads;
-            if (head != null && head.Group_Id == 19)
+            if (head != null && head.Group_Id == Utility.Instance.BankAccount)
             {
                 return;
             }
-                btnReconsile.IsEnabled = false;
+                btnReconcile.IsEnabled = false;
                 pnlReconcile.Visibility = Visibility.Collapsed;
                 grdledger.Visibility = Visibility.Visible;
             
@@ -259,8 +259,8 @@ namespace InventoryPlus.Views.Reports
                             voucher.rbtnPayment.IsChecked = true;
                         if (SelectedItem.vratype == "J")
                             voucher.rbtnJournal.IsChecked = true;
-                        voucher.txtNumber.Value = Convert.ToInt32(SelectedItem.vrano as string);
-                        voucher.Vm.loadVoucher(Convert.ToInt32(SelectedItem.vrano as string), SelectedItem.vratype as string);
+                        voucher.txtNumber.Value = Convert.ToInt32(SelectedItem.vrano);
+                        voucher.Vm.loadVoucher(Convert.ToInt32(SelectedItem.vrano), SelectedItem.vratype);
                         voucher.cmbHeadsBy.Focus();
 
                     };
