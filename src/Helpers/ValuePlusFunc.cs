@@ -14,21 +14,19 @@ using System.Threading.Tasks;
 namespace InventoryPlus.Helpers
 {
     /// <summary>
-    /// Extension Class of get Stock Value and Quantity
+    /// Stock values and quantities of items, and balances and transactions of ledgers
     /// </summary>
     public class ValuePlusFunc
     {
         #region Stock Value
         public static decimal getStockValueByItem(Items selectedItem)
         {
-            decimal stockValue = (decimal)DBHelper.Instance.DbConnection.ExecuteScalar<decimal>(string.Format(SQLHelper.SQL_Item_Stockvalue, selectedItem.Id));
-            return stockValue;
+            return DBHelper.Instance.DbConnection.ExecuteScalar<decimal>(string.Format(SQLHelper.SQL_Item_Stockvalue, selectedItem.Id));
         }
 
         public static decimal getStockByQty(Items selectedItem)
         {
-            decimal stockValue = (decimal)DBHelper.Instance.DbConnection.ExecuteScalar<decimal>(string.Format(SQLHelper.SQL_Stock_by_QTY, selectedItem.Id));
-            return stockValue;
+            return DBHelper.Instance.DbConnection.ExecuteScalar<decimal>(string.Format(SQLHelper.SQL_Stock_by_QTY, selectedItem.Id));
         }
 
         /// <summary>
@@ -54,7 +52,7 @@ namespace InventoryPlus.Helpers
                    }
                    if (stockQty.HasValue)
                    {
-                       if (stockQty > 0 && stockQty.HasValue)
+                       if (stockQty > 0)
                        {
                            stockItem.Id = selectedItem.Id;
                            stockItem.item_name = selectedItem.name;
@@ -62,7 +60,7 @@ namespace InventoryPlus.Helpers
                            stockItem.batch_dt = batchItems.batch_dt;
                            stockItem.mrp = batchItems.mrp;
                            stockItem.qty = (decimal)stockQty;
-                           stockItem.min_qty = selectedItem.reorder_level == null ? (decimal?)null : (decimal)selectedItem.reorder_level;
+                           stockItem.min_qty = selectedItem.reorder_level;
                            stockItem.selling_rate = StockPrice ?? selectedItem.selling_rate;
                            stockItem.mrp_discount = selectedItem.mrp_discount;
                            stockItem.rack_no = selectedItem.rack_no ?? "";
@@ -114,7 +112,7 @@ namespace InventoryPlus.Helpers
                     stockItem.batch_dt = item.batch_dt;
                     stockItem.mrp = item.mrp;
                     stockItem.qty = item.qty ?? 0;
-                    stockItem.min_qty = selectedItem.reorder_level == null ? (decimal?)null : (decimal)selectedItem.reorder_level;
+                    stockItem.min_qty = selectedItem.reorder_level;
                     stockItem.selling_rate = selectedItem.selling_rate ?? 0;
                     stockItem.mrp_discount = selectedItem.mrp_discount;
                     stockItem.rack_no = selectedItem.rack_no;
@@ -192,7 +190,7 @@ namespace InventoryPlus.Helpers
             stockQuantites.Item = selectedItem.name;
             stockQuantites.Group = selectedItem.gpname;
 
-            if (stockType.stock_type != 3)
+            if (stockType.stock_type != (int)Utility.StockType.None)
                 stockQuantites.qty_OB = OB;
             else
                 stockQuantites.qty_OB = 0;
@@ -202,7 +200,7 @@ namespace InventoryPlus.Helpers
             stockQuantites.qty_Sales = S1;
             stockQuantites.qty_SalesReturn = SR1;
 
-            if (stockType.stock_type != 3)
+            if (stockType.stock_type != (int)Utility.StockType.None)
                 stockQuantites.qty_CB = net_Quantity;
             else
                 stockQuantites.qty_CB = 0;
@@ -215,8 +213,6 @@ namespace InventoryPlus.Helpers
             stockQuantites.amount_OB = OB * selectedItem.mrp;
             stockQuantites.amount_CB = net_Quantity * selectedItem.mrp;
 
-            sql = null;
-            result = null;
             return stockQuantites;
         }
 
@@ -245,7 +241,6 @@ namespace InventoryPlus.Helpers
                     var loadItems = getSpecialLedgerExtract(head.Id, Utility.Instance.FyearStart, Utility.Instance.FyearEnd);
                     resultSpl.credit = loadItems.Sum(s => s.credit);
                     resultSpl.debit = loadItems.Sum(s => s.debit);
-                    loadItems = null;
                 }
             });
 
@@ -254,7 +249,6 @@ namespace InventoryPlus.Helpers
             result.debit = result.debit + resultSpl.debit;
             result = Utility.Instance.GetBalance(result);
             result.Head_Id = head.Id;
-            resultSpl = null;
             return result;
         }
 
@@ -313,7 +307,6 @@ namespace InventoryPlus.Helpers
                 {
                     result.AddRange(trans);
                 }
-                trans = null;
 
                 if (Utility.Instance.LedgerExtractonFromTransactions.Contains(head.Group_Id.ToString()))
                 {
@@ -329,7 +322,6 @@ namespace InventoryPlus.Helpers
                         }
                         result.AddRange(specialResult);
                     }
-                    specialResult = null;
                     result = result.OrderBy(s => s.date).ToList();
                 }
             }
@@ -386,7 +378,6 @@ namespace InventoryPlus.Helpers
                 {
                     resultSpl.AddRange(trans);
                 }
-                trans = null;
             }
 
             var expenseLedgers = DBHelper.Instance.DbConnection.Query<UInt64>("select Id from Heads where Group_Id=@Group_Id",
