@@ -195,12 +195,12 @@ namespace InventoryPlus.Views
                     return;
                 }
             }
-            string type = "";
-            if (VoucherType == "R") type = TitleResources.Receipt;
-            if (VoucherType == "P") type = TitleResources.Payment;
-            if (VoucherType == "J") type = TitleResources.Journal;
+            string title = "";
+            if (VoucherType == "R") title = TitleResources.Receipt;
+            if (VoucherType == "P") title = TitleResources.Payment;
+            if (VoucherType == "J") title = TitleResources.Journal;
 
-            if (MessageBox.Show(MessageResources.Do_you_want_to_Save + " " + type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
+            if (MessageBox.Show(MessageResources.Do_you_want_to_Save + " " + title, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
             UiServices.SetBusyState();
             Vm.Save(VoucherType);
             refreshNumber();
@@ -215,12 +215,12 @@ namespace InventoryPlus.Views
                 return;
             }
             string Type = GetVoucherType();
-            string type = "";
-            if (Type == "R") type = TitleResources.Receipt;
-            if (Type == "P") type = TitleResources.Payment;
-            if (Type == "J") type = TitleResources.Journal;
+            string title = "";
+            if (Type == "R") title = TitleResources.Receipt;
+            if (Type == "P") title = TitleResources.Payment;
+            if (Type == "J") title = TitleResources.Journal;
 
-            if (MessageBox.Show(MessageResources.Do_you_want_to_Delete + " " + type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No) return;
+            if (MessageBox.Show(MessageResources.Do_you_want_to_Delete + " " + title, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No) return;
             UiServices.SetBusyState();
             Vm.Delete(Convert.ToInt64(txtNumber.Value), Type);
             refreshNumber();
