@@ -117,7 +117,7 @@ namespace InventoryPlus.Views
             }
             // An Id above zero marks a record already stored, so it is updated after confirmation;
             // the duplicate-name check is not run on this path.
-            if (Vm.SelectedItem != null && Vm.SelectedItem.Id > 0)
+            if (Vm.SelectedItem.Id > 0)
             {
                 if ((MessageBox.Show(LocalResources.MessageResources.Do_you_want_to_Update + " - " + Vm.SelectedItem.head, LocalResources.MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question)) == MessageBoxResult.No) return;
 
@@ -126,7 +126,7 @@ namespace InventoryPlus.Views
             }
             else
             {
-                if (Vm.SelectedItem != null && Vm.SelectedItem.name != null)
+                if (Vm.SelectedItem.name != null)
                 {
 
                     // The match ignores case and surrounding spaces. For example, a new name "
