@@ -20,10 +20,10 @@ namespace InventoryPlus.Views
         public Voucher()
         {
             InitializeComponent();
-            Loaded += new RoutedEventHandler(Payment_Loaded);
+            Loaded += new RoutedEventHandler(Voucher_Loaded);
         }
 
-        void Payment_Loaded(object sender, RoutedEventArgs e)
+        void Voucher_Loaded(object sender, RoutedEventArgs e)
         {
             Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag);
             txtDate.MinDate = Utility.Instance.FyearStart;
@@ -81,7 +81,7 @@ namespace InventoryPlus.Views
             {
                 if (Vm.Voucher.Count == 0 || Vm.Voucher[Vm.Voucher.Count - 1].Head_Id != 0)
                 {
-                    Vm.AddNewVourcher(Type);
+                    Vm.AddNewVoucher(Type);
                     grdVoucher.SelectedIndex = Vm.Voucher.Count - 1;
                     grdVoucher.CurrentCell = this.grdVoucher[Vm.Voucher.Count - 1, 0];
                     grdVoucher.BeginEdit();
@@ -99,7 +99,7 @@ namespace InventoryPlus.Views
             {
                 if (Vm.Adjustment.Count == 0 || Vm.Adjustment[Vm.Adjustment.Count - 1].Head_Id != 0)
                 {
-                    Vm.AddNewVourcher(Type);
+                    Vm.AddNewVoucher(Type);
                     grdJournal.SelectedIndex = Vm.Adjustment.Count - 1;
                     grdJournal.CurrentCell = this.grdJournal[Vm.Adjustment.Count - 1, 0];
                     grdJournal.BeginEdit();
@@ -189,18 +189,18 @@ namespace InventoryPlus.Views
                 }
                 decimal? crSum = Vm.Adjustment.Sum(s => s.credit);
                 decimal? drSum = Vm.Adjustment.Sum(s => s.debit);
-                if (crSum != drSum || crSum != drSum)
+                if (crSum != drSum)
                 {
                     MessageBox.Show(MessageResources.Journal_Entry_Not_Tallyed, MessageResources.NotSaved, MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
             }
-            string type = "";
-            if (VoucherType == "R") type = TitleResources.Receipt;
-            if (VoucherType == "P") type = TitleResources.Payment;
-            if (VoucherType == "J") type = TitleResources.Journal;
+            string title = "";
+            if (VoucherType == "R") title = TitleResources.Receipt;
+            if (VoucherType == "P") title = TitleResources.Payment;
+            if (VoucherType == "J") title = TitleResources.Journal;
 
-            if (MessageBox.Show(MessageResources.Do_you_want_to_Save + " " + type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
+            if (MessageBox.Show(MessageResources.Do_you_want_to_Save + " " + title, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
             UiServices.SetBusyState();
             Vm.Save(VoucherType);
             refreshNumber();
@@ -215,12 +215,12 @@ namespace InventoryPlus.Views
                 return;
             }
             string Type = GetVoucherType();
-            string type = "";
-            if (Type == "R") type = TitleResources.Receipt;
-            if (Type == "P") type = TitleResources.Payment;
-            if (Type == "J") type = TitleResources.Journal;
+            string title = "";
+            if (Type == "R") title = TitleResources.Receipt;
+            if (Type == "P") title = TitleResources.Payment;
+            if (Type == "J") title = TitleResources.Journal;
 
-            if (MessageBox.Show(MessageResources.Do_you_want_to_Delete + " " + type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No) return;
+            if (MessageBox.Show(MessageResources.Do_you_want_to_Delete + " " + title, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No) return;
             UiServices.SetBusyState();
             Vm.Delete(Convert.ToInt64(txtNumber.Value), Type);
             refreshNumber();
@@ -388,7 +388,6 @@ namespace InventoryPlus.Views
                         return;
                     }
                 }
-                mygrid = null;
                 AddNewItem();
             }
         }
