@@ -76,7 +76,7 @@ namespace InventoryPlus.Views
                 Business.Entities.Entities.Item_groups objItem_groups= Vm.ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == cmbItemGroups.SelectedValue.ToString().ToUpper().Trim()).FirstOrDefault();
                 if (objItem_groups != null)
                 {
-                    if (objItem_groups.stock_type != 2)
+                    if (objItem_groups.stock_type != (int)Utility.StockType.Batch)
                     {
                         gpBatchDetails.Visibility = System.Windows.Visibility.Hidden;
                         txtQty.IsEnabled = true;
@@ -160,7 +160,7 @@ namespace InventoryPlus.Views
 
            }
             Business.Entities.Entities.Item_groups objItem_groups= Vm.ItemsGroups.Where(s => s.group_name.ToUpper().Trim() == cmbItemGroups.SelectedValue.ToString().ToUpper().Trim()).FirstOrDefault();
-            if (objItem_groups != null && objItem_groups.stock_type != 2)
+            if (objItem_groups != null && objItem_groups.stock_type != (int)Utility.StockType.Batch)
             {
                 if (Vm.SelectedItem.selling_rate <= 0 && Vm.SelectedItem.selling_rate != null)
                 {

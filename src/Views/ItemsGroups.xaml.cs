@@ -195,7 +195,7 @@ namespace InventoryPlus.Views
 
         private void cmbStock_type_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (cmbStock_type.SelectedValue != null && (int)cmbStock_type.SelectedValue == 2)
+            if (cmbStock_type.SelectedValue != null && (int)cmbStock_type.SelectedValue == (int)Utility.StockType.Batch)
             {
                 if (chkShowExpiredDate != null)
                 {

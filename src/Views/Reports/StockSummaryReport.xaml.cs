@@ -157,7 +157,7 @@ namespace InventoryPlus.Views.Reports
             if (cmbItems.SelectedValue == null) { return; }
 
             var Mtype = Vm.ItemGroupsColl.Where(s => s.group_name == Vm.ItemsColl.Where(si => si.Id == Convert.ToInt64(cmbItems.SelectedValue)).FirstOrDefault().gpname).FirstOrDefault().stock_type;
-            if (Mtype == 2) { chkBatchwise.IsChecked = true; }
+            if (Mtype == (int)Utility.StockType.Batch) { chkBatchwise.IsChecked = true; }
             else { chkBatchwise.IsChecked = false; }
         }
 
@@ -188,7 +188,7 @@ namespace InventoryPlus.Views.Reports
             if (this.cmbGroups.SelectedValue != null)
             {
                 var Mtype = Vm.ItemGroupsColl.Where(s => s.group_name == this.cmbGroups.SelectedValue.ToString()).FirstOrDefault().stock_type;
-                if (Mtype == 2) { chkBatchwise.IsChecked = true; }
+                if (Mtype == (int)Utility.StockType.Batch) { chkBatchwise.IsChecked = true; }
                 else { chkBatchwise.IsChecked = false; }
             }
         }
