@@ -179,7 +179,7 @@ namespace InventoryPlus.ViewModel
         {
 
             var conn = DBHelper.Instance.DbConnection;
-            if (saveType == 1 && _SelectedItem != null)
+            if (saveType == DBOperation.Create && _SelectedItem != null)
             {
                 using (var tran = conn.BeginTransaction())
                 {
@@ -230,7 +230,7 @@ namespace InventoryPlus.ViewModel
                     }
                 }
             }
-            if (saveType == 2 && _SelectedItem != null)
+            if (saveType == DBOperation.Edit && _SelectedItem != null)
             {
                 using (var tran = conn.BeginTransaction())
                 {
@@ -321,7 +321,7 @@ namespace InventoryPlus.ViewModel
                 }
 
             }
-            if (saveType == 3 && _SelectedItem != null)
+            if (saveType == DBOperation.Delete && _SelectedItem != null)
             {
                 using (var tran = conn.BeginTransaction())
                 {

@@ -240,7 +240,7 @@ namespace InventoryPlus.ViewModel
         }
 
         /// <summary>
-        /// The save types that Save takes.
+        /// The save types that SaveGroup and SaveUnit take.
         /// </summary>
         public static class DBOperation
         {
@@ -250,7 +250,7 @@ namespace InventoryPlus.ViewModel
         public void SaveGroup(int saveType)
         {
             //Save
-            if (saveType == 1 && _SelectedGroupItem != null)
+            if (saveType == DBOperation.Create && _SelectedGroupItem != null)
             {
                 var Connection = DBHelper.Instance.DbConnection;
                 using (var transaction = Connection.BeginTransaction())
@@ -269,7 +269,7 @@ namespace InventoryPlus.ViewModel
                 }
             }
             //Update
-            if (saveType == 2 && _SelectedGroupItem != null)
+            if (saveType == DBOperation.Edit && _SelectedGroupItem != null)
             {
                 var Connection = DBHelper.Instance.DbConnection;
                 using (var transaction = Connection.BeginTransaction())
@@ -289,7 +289,7 @@ namespace InventoryPlus.ViewModel
                 Utility.Instance.ItemsColl = new List<Items>(Connection.GetList<Items>());
             }
             //Delete
-            if (saveType == 3 && _SelectedGroupItem != null)
+            if (saveType == DBOperation.Delete && _SelectedGroupItem != null)
             {
                 var Connection = DBHelper.Instance.DbConnection;
                 using (var transaction = Connection.BeginTransaction())
@@ -312,7 +312,7 @@ namespace InventoryPlus.ViewModel
         {
             var Connection = DBHelper.Instance.DbConnection;
             //Save
-            if (saveType == 1 && _SelectedUnitItem != null)
+            if (saveType == DBOperation.Create && _SelectedUnitItem != null)
             {
                 using (var transaction = Connection.BeginTransaction())
                 {
@@ -332,7 +332,7 @@ namespace InventoryPlus.ViewModel
 
             }
             //Update
-            if (saveType == 2 && _SelectedUnitItem != null)
+            if (saveType == DBOperation.Edit && _SelectedUnitItem != null)
             {
                 using (var transaction = Connection.BeginTransaction())
                 {
@@ -351,7 +351,7 @@ namespace InventoryPlus.ViewModel
                 }
             }
             //Delete
-            if (saveType == 3 && _SelectedUnitItem != null)
+            if (saveType == DBOperation.Delete && _SelectedUnitItem != null)
             {
                 using (var transaction = Connection.BeginTransaction())
                 {

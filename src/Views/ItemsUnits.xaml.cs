@@ -84,7 +84,7 @@ namespace InventoryPlus.Views
             if (MessageBox.Show(MessageResources.Do_you_want_to_delete_the_Unit + " " + Vm.SelectedUnitItem.type, MessageResources.Warning, MessageBoxButton.YesNo, MessageBoxImage.Hand, MessageBoxResult.No) == MessageBoxResult.No)
                 return;
 
-            Vm.SaveUnit(3); // 3 for delete
+            Vm.SaveUnit(ItemsGroupsViewModel.DBOperation.Delete);
             MessageBox.Show(MessageResources.Deleted_Sucessfully, MessageResources.Saved);
             CreateNewUnit();// just create a blank unit
 
@@ -109,7 +109,7 @@ namespace InventoryPlus.Views
                 if (MessageBox.Show(MessageResources.Do_you_want_to_Update_the_Unit + " " + Vm.SelectedUnitItem.type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                     return;
 
-                Vm.SaveUnit(2);// 2 for update unit 
+                Vm.SaveUnit(ItemsGroupsViewModel.DBOperation.Edit);
                 MessageBox.Show(MessageResources.Updated_Sucessfully, MessageResources.Saved);
                 CreateNewUnit();// just create a blank unit
 
@@ -133,7 +133,7 @@ namespace InventoryPlus.Views
                 if (MessageBox.Show(MessageResources.Do_you_want_to_Create_the_Unit + " " + Vm.SelectedUnitItem.type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                     return;
 
-                Vm.SaveUnit(1);// 1 for create new unit 
+                Vm.SaveUnit(ItemsGroupsViewModel.DBOperation.Create);
                 MessageBox.Show(MessageResources.Added_Sucessfully, MessageResources.Saved);
                 CreateNewUnit();// just create a blank unit
 
