@@ -74,83 +74,75 @@ namespace InventoryPlus.Views.Reports
             }
             C1.WPF.DataGrid.DataGridColumn gridColumn = this.grdStockBook.Columns["qty_Purchase"];
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
-            C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection1 = dataGridAggregatesCollection;
             C1.WPF.DataGrid.Summaries.DataGridAggregateSum dataGridAggregateSum = new C1.WPF.DataGrid.Summaries.DataGridAggregateSum()
             {
                 ResultFormat = " {0}"
             };
-            dataGridAggregatesCollection1.Add(dataGridAggregateSum);
+            dataGridAggregatesCollection.Add(dataGridAggregateSum);
             C1.WPF.DataGrid.Summaries.DataGridAggregate.SetAggregateFunctions(gridColumn, dataGridAggregatesCollection);
             C1.WPF.DataGrid.DataGridColumn gridColumn1 = this.grdStockBook.Columns["qty_PurchaseReturn"];
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection2 = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
-            C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection3 = dataGridAggregatesCollection2;
             C1.WPF.DataGrid.Summaries.DataGridAggregateSum dataGridAggregateSum1 = new C1.WPF.DataGrid.Summaries.DataGridAggregateSum()
             {
                 ResultFormat = " {0}"
             };
-            dataGridAggregatesCollection3.Add(dataGridAggregateSum1);
+            dataGridAggregatesCollection2.Add(dataGridAggregateSum1);
             C1.WPF.DataGrid.Summaries.DataGridAggregate.SetAggregateFunctions(gridColumn1, dataGridAggregatesCollection2);
             C1.WPF.DataGrid.DataGridColumn gridColumn2 = this.grdStockBook.Columns["qty_Sales"];
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection4 = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
-            C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection5 = dataGridAggregatesCollection4;
             C1.WPF.DataGrid.Summaries.DataGridAggregateSum dataGridAggregateSum2 = new C1.WPF.DataGrid.Summaries.DataGridAggregateSum()
             {
                 ResultFormat = " {0}"
             };
-            dataGridAggregatesCollection5.Add(dataGridAggregateSum2);
+            dataGridAggregatesCollection4.Add(dataGridAggregateSum2);
             C1.WPF.DataGrid.Summaries.DataGridAggregate.SetAggregateFunctions(gridColumn2, dataGridAggregatesCollection4);
             C1.WPF.DataGrid.DataGridColumn gridColumn3 = this.grdStockBook.Columns["qty_SalesReturn"];
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection6 = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
-            C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection dataGridAggregatesCollection7 = dataGridAggregatesCollection6;
             C1.WPF.DataGrid.Summaries.DataGridAggregateSum dataGridAggregateSum3 = new C1.WPF.DataGrid.Summaries.DataGridAggregateSum()
             {
                 ResultFormat = " {0}"
             };
-            dataGridAggregatesCollection7.Add(dataGridAggregateSum3);
+            dataGridAggregatesCollection6.Add(dataGridAggregateSum3);
             C1.WPF.DataGrid.Summaries.DataGridAggregate.SetAggregateFunctions(gridColumn3, dataGridAggregatesCollection6);
 
             C1.WPF.DataGrid.DataGridColumn summationColName = this.grdStockBook.Columns["amount_Purchase"];
             //Define the summation type of the column.
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection aggregatecollection1 = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
-            C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection aggregate1 = aggregatecollection1;
             C1.WPF.DataGrid.Summaries.DataGridAggregateSum DataGridAggregateSum1 = new C1.WPF.DataGrid.Summaries.DataGridAggregateSum()
             {
                 ResultFormat = " {0}"
             };
-            aggregate1.Add(DataGridAggregateSum1);
+            aggregatecollection1.Add(DataGridAggregateSum1);
             C1.WPF.DataGrid.Summaries.DataGridAggregate.SetAggregateFunctions(summationColName, aggregatecollection1);
 
             C1.WPF.DataGrid.DataGridColumn summationColName1 = this.grdStockBook.Columns["amount_PurchaseReturn"];
             //Define the summation type of the column.
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection aggregatecollection2 = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
-            C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection aggregate2 = aggregatecollection2;
             C1.WPF.DataGrid.Summaries.DataGridAggregateSum DataGridAggregateSum2 = new C1.WPF.DataGrid.Summaries.DataGridAggregateSum()
             {
                 ResultFormat = " {0}"
             };
-            aggregate2.Add(DataGridAggregateSum2);
+            aggregatecollection2.Add(DataGridAggregateSum2);
             C1.WPF.DataGrid.Summaries.DataGridAggregate.SetAggregateFunctions(summationColName1, aggregatecollection2);
 
             C1.WPF.DataGrid.DataGridColumn summationColName2 = this.grdStockBook.Columns["amount_Sales"];
             //Define the summation type of the column.
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection aggregatecollection3 = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
-            C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection aggregate3 = aggregatecollection3;
             C1.WPF.DataGrid.Summaries.DataGridAggregateSum DataGridAggregateSum3 = new C1.WPF.DataGrid.Summaries.DataGridAggregateSum()
             {
                 ResultFormat = " {0}"
             };
-            aggregate3.Add(DataGridAggregateSum3);
+            aggregatecollection3.Add(DataGridAggregateSum3);
             C1.WPF.DataGrid.Summaries.DataGridAggregate.SetAggregateFunctions(summationColName2, aggregatecollection3);
 
             C1.WPF.DataGrid.DataGridColumn summationColName3 = this.grdStockBook.Columns["amount_SalesReturn"];
             //Define the summation type of the column.
             C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection aggregatecollection4 = new C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection();
-            C1.WPF.DataGrid.Summaries.DataGridAggregatesCollection aggregate4 = aggregatecollection4;
             C1.WPF.DataGrid.Summaries.DataGridAggregateSum DataGridAggregateSum4 = new C1.WPF.DataGrid.Summaries.DataGridAggregateSum()
             {
                 ResultFormat = " {0}"
             };
-            aggregate4.Add(DataGridAggregateSum4);
+            aggregatecollection4.Add(DataGridAggregateSum4);
             C1.WPF.DataGrid.Summaries.DataGridAggregate.SetAggregateFunctions(summationColName3, aggregatecollection4);
 
             if (Vm.Items_StockReportsColl.Count>0)
