@@ -191,7 +191,6 @@ namespace InventoryPlus.ViewModel
                             }
                         }
                         lock (Items_StockReportsColl) Items_StockReportsColl.Add(item_stock);
-                        item_stock = null;
                     }
 
 
@@ -206,7 +205,7 @@ namespace InventoryPlus.ViewModel
         public void GetItemWiseStock(Business.Entities.Entities.Items Itm, DateTime fromDate, DateTime toDate)
         {
             UiServices.SetBusyState();
-            var tmpItems_StockReportsColl = new List<Items_StockReports>(); ;
+            var tmpItems_StockReportsColl = new List<Items_StockReports>();
 
             for (DateTime currentDate = fromDate; currentDate.CompareTo(toDate) <= 0; currentDate = currentDate.AddDays(1))
             {
@@ -225,7 +224,6 @@ namespace InventoryPlus.ViewModel
                     }
                 }
                 tmpItems_StockReportsColl.Add(item_stock);
-                item_stock = null;
             }
 
             //remove all record where all item row are zero
@@ -240,11 +238,9 @@ namespace InventoryPlus.ViewModel
             {
                 var item_stock_calculated = ValuePlusFunc.getStockValueByItem(DBHelper.Instance.DbConnection, Itm, fromDate, toDate);
                 tmpItems_StockReportsColl.Add(item_stock_calculated);
-                item_stock_calculated = null;
             }
 
             Items_StockReportsColl = new List<Items_StockReports>(tmpItems_StockReportsColl);
-            tmpItems_StockReportsColl = null;
         }
 
         public void GetMonthlyStock(Business.Entities.Entities.Items Itm, bool MonthlyStock)
@@ -259,7 +255,6 @@ namespace InventoryPlus.ViewModel
             {
                 Items_StockReports item_stock = ValuePlusFunc.getStockValueByItem(DBHelper.Instance.DbConnection, Itm, month, month.AddMonths(months).AddDays(-1));
                 Items_StockReportsColl.Add(item_stock);
-                item_stock = null;
             }
         }
 
@@ -304,9 +299,7 @@ namespace InventoryPlus.ViewModel
             string query = "select Head_Id  from  Purchase_invoice where Item_Id=@Item and bill_no = @BillNo"
                 + " and date(bill_dt)=date(@BillDate) and qty=@qty  limit 1";
 
-            long? retVal = cn.ExecuteScalar<long?>(query, new { Item, BillNo, BillDate = BillDate.ConvertToDbStringDateOnly(), qty }, null, null, null);
-
-            return retVal;
+            return cn.ExecuteScalar<long?>(query, new { Item, BillNo, BillDate = BillDate.ConvertToDbStringDateOnly(), qty });
         }
 
         public void GetStockSummaryReport(Business.Entities.Entities.Items Itm, bool IsBatchwise)
@@ -323,8 +316,8 @@ namespace InventoryPlus.ViewModel
                     item_name = Itm.name,
                     mrp = Itm.mrp,
                     qty = ValuePlusFunc.getStockByQty(Itm),
-                    min_qty = Itm.reorder_level == null ? (decimal?)null : (decimal)Itm.reorder_level,
-                    selling_rate = Itm.selling_rate == null ? 0 : (decimal)Itm.selling_rate,
+                    min_qty = Itm.reorder_level,
+                    selling_rate = Itm.selling_rate ?? 0,
                     rack_no = Itm.rack_no
                 };
                 StockSummaryColl.Add(tmp);
@@ -384,8 +377,8 @@ namespace InventoryPlus.ViewModel
                 item_name = Itm.name,
                 mrp = Itm.mrp,
                 qty = ValuePlusFunc.getStockByQty(Itm),
-                min_qty = Itm.reorder_level == null ? (decimal?)null : (decimal)Itm.reorder_level,
-                selling_rate = Itm.selling_rate == null ? 0 : (decimal)Itm.selling_rate,
+                min_qty = Itm.reorder_level,
+                selling_rate = Itm.selling_rate ?? 0,
                 rack_no = Itm.rack_no
             };
             return tmp;
