@@ -178,10 +178,10 @@ namespace InventoryPlus.ViewModel
                         Items_StockReports item_stock = ValuePlusFunc.getStockValueByItem(cn, itm, fromDate, toDate);
                         if (IncludeDetailedStock)
                         {
-                            var currentitemGroup = Utility.Instance.ItemsGroups
+                            var stockType = Utility.Instance.ItemsGroups
                                 .Where(s => s.group_name.ToUpper().Trim() == itm.gpname.ToUpper().Trim()).FirstOrDefault().stock_type;
 
-                            if (currentitemGroup == (int)StockMethod.WeightedAverageBatchwise)
+                            if (stockType == (int)StockMethod.WeightedAverageBatchwise)
                             {
                                 item_stock.Item_Details = ValuePlusFunc.getStockByBatch(itm);
                             }
@@ -212,9 +212,9 @@ namespace InventoryPlus.ViewModel
                 Items_StockReports item_stock = ValuePlusFunc.getStockValueByItem(DBHelper.Instance.DbConnection, Itm, currentDate, currentDate);
                 if (IncludeDetailedStock)
                 {
-                    var currentitemGroup = Utility.Instance.ItemsGroups
+                    var stockType = Utility.Instance.ItemsGroups
                         .Where(s => s.group_name.ToUpper().Trim() == Itm.gpname.ToUpper().Trim()).FirstOrDefault().stock_type;
-                    if (currentitemGroup == (int)StockMethod.WeightedAverageBatchwise)
+                    if (stockType == (int)StockMethod.WeightedAverageBatchwise)
                     {
                         item_stock.Item_Details = ValuePlusFunc.getStockByBatch(Itm);
                     }

@@ -76,9 +76,9 @@ namespace InventoryPlus.Views
             txtSearch.Text = "";
             // A new behaviour is created on each call, and its Filter is bound to the search box
             // text, so every keystroke re-filters the grid across its columns.
-            var fullTestSearchBehavior = new C1.WPF.DataGrid.Filters.C1FullTextSearchBehavior();
-            BindingOperations.SetBinding(fullTestSearchBehavior, C1.WPF.DataGrid.Filters.C1FullTextSearchBehavior.FilterProperty, new Binding("Text") { Source = txtSearch });
-            C1.WPF.DataGrid.Filters.C1FullTextSearchBehavior.SetFullTextSearchBehavior(grdItems, fullTestSearchBehavior);
+            var fullTextSearchBehavior = new C1.WPF.DataGrid.Filters.C1FullTextSearchBehavior();
+            BindingOperations.SetBinding(fullTextSearchBehavior, C1.WPF.DataGrid.Filters.C1FullTextSearchBehavior.FilterProperty, new Binding("Text") { Source = txtSearch });
+            C1.WPF.DataGrid.Filters.C1FullTextSearchBehavior.SetFullTextSearchBehavior(grdItems, fullTextSearchBehavior);
             grdItems.CanUserFilter = true;
 
             grdItems.ItemsSource = Items;

@@ -156,8 +156,8 @@ namespace InventoryPlus.Views.Reports
         {
             if (cmbItems.SelectedValue == null) { return; }
 
-            var Mtype = Vm.ItemGroupsColl.Where(s => s.group_name == Vm.ItemsColl.Where(si => si.Id == Convert.ToInt64(cmbItems.SelectedValue)).FirstOrDefault().gpname).FirstOrDefault().stock_type;
-            if (Mtype == (int)Utility.StockType.Batch) { chkBatchwise.IsChecked = true; }
+            var stockType = Vm.ItemGroupsColl.Where(s => s.group_name == Vm.ItemsColl.Where(si => si.Id == Convert.ToInt64(cmbItems.SelectedValue)).FirstOrDefault().gpname).FirstOrDefault().stock_type;
+            if (stockType == (int)Utility.StockType.Batch) { chkBatchwise.IsChecked = true; }
             else { chkBatchwise.IsChecked = false; }
         }
 
@@ -187,8 +187,8 @@ namespace InventoryPlus.Views.Reports
         {
             if (this.cmbGroups.SelectedValue != null)
             {
-                var Mtype = Vm.ItemGroupsColl.Where(s => s.group_name == this.cmbGroups.SelectedValue.ToString()).FirstOrDefault().stock_type;
-                if (Mtype == (int)Utility.StockType.Batch) { chkBatchwise.IsChecked = true; }
+                var stockType = Vm.ItemGroupsColl.Where(s => s.group_name == this.cmbGroups.SelectedValue.ToString()).FirstOrDefault().stock_type;
+                if (stockType == (int)Utility.StockType.Batch) { chkBatchwise.IsChecked = true; }
                 else { chkBatchwise.IsChecked = false; }
             }
         }
@@ -214,19 +214,19 @@ namespace InventoryPlus.Views.Reports
             objPrintPreview.WinHost.Visibility = Visibility.Visible;
 
             ReportParameter lan = new ReportParameter("pReportCulture", System.Threading.Thread.CurrentThread.CurrentCulture.IetfLanguageTag);
-            Stream ReportStreamPath;
+            Stream reportStream;
             if (File.Exists(System.Windows.Forms.Application.StartupPath + @"\Reports\rptStockBookSummary.rdlc"))
             {
-                ReportStreamPath = File.OpenRead(System.Windows.Forms.Application.StartupPath + @"\Reports\rptStockBookSummary.rdlc");
+                reportStream = File.OpenRead(System.Windows.Forms.Application.StartupPath + @"\Reports\rptStockBookSummary.rdlc");
             }
             else
             {
                 Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
-                ReportStreamPath = thisExe.GetManifestResourceStream("InventoryPlus.Reports.rptStockBookSummary.rdlc");
+                reportStream = thisExe.GetManifestResourceStream("InventoryPlus.Reports.rptStockBookSummary.rdlc");
             }
 
-            ReportStreamPath = RdlcReportHelper.TranslateReport(ReportStreamPath);
-            objPrintPreview.reportViewer.LocalReport.LoadReportDefinition(ReportStreamPath);
+            reportStream = RdlcReportHelper.TranslateReport(reportStream);
+            objPrintPreview.reportViewer.LocalReport.LoadReportDefinition(reportStream);
             objPrintPreview.reportViewer.LocalReport.SetParameters(new[] { lan });
 
             objPrintPreview.reportViewer.LocalReport.DataSources.Add(new ReportDataSource("dsCompany", new List<Business.Entities.Entities.company>() { Utility.Instance.CompanySettings }));
