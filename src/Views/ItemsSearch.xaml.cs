@@ -21,7 +21,6 @@ namespace InventoryPlus.Views
     {
         #region Properties
 
-        private List<Business.Entities.Entities.Items> _Items = null;
         public List<Business.Entities.Entities.Items> Items
         {
             // Returns the shared collection from Utility.Instance on every read, so the grid shows
