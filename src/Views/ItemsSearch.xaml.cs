@@ -3,7 +3,7 @@
  * one item. Refresh clears any earlier pick, binds a full-text filter on the grid to the search
  * box text, loads the rows and returns focus to the search box. Return or Down moves focus from
  * the box into the grid, and Return or a double-click in the grid stores the chosen item's Id in
- * SelectedItem and closes the window. Callers read SelectedItem once the window has closed. In the
+ * SelectedItemId and closes the window. Callers read SelectedItemId once the window has closed. In the
  * code shown, the grid gets its rows and filter only inside Refresh.
  */
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ namespace InventoryPlus.Views
         /// Id of the picked item; 0 means nothing was picked, because Refresh resets it and Escape
         /// closes without setting it.
         /// </summary>
-        public long SelectedItem { get; set; }
+        public long SelectedItemId { get; set; }
         #endregion
 
         #region Constructor
@@ -71,7 +71,7 @@ namespace InventoryPlus.Views
         public void Refresh()
         {
             // Clears the previous pick so a reused window does not hand back an old Id.
-            SelectedItem = 0;
+            SelectedItemId = 0;
             txtSearch.Text = "";
             // A new behaviour is created on each call, and its Filter is bound to the search box
             // text, so every keystroke re-filters the grid across its columns.
@@ -132,7 +132,7 @@ namespace InventoryPlus.Views
 
             if (grdItems.SelectedIndex >= 0)
             {
-                SelectedItem = (grdItems.SelectedItem as Business.Entities.Entities.Items).Id;
+                SelectedItemId = (grdItems.SelectedItem as Business.Entities.Entities.Items).Id;
                 this.Close();
             }
 

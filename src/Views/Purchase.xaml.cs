@@ -394,9 +394,9 @@ namespace InventoryPlus.Views
                 ItemsSearch itemSearch = new ItemsSearch();
                 itemSearch.Refresh();
                 itemSearch.ShowDialog();
-                if ((itemSearch.SelectedItem > 0) && (Vm.SelectedIndex >= 0))
+                if ((itemSearch.SelectedItemId > 0) && (Vm.SelectedIndex >= 0))
                 {
-                    Vm.PurchaseInvoice[Vm.SelectedIndex].Item_Id = itemSearch.SelectedItem;
+                    Vm.PurchaseInvoice[Vm.SelectedIndex].Item_Id = itemSearch.SelectedItemId;
                     grdPurchase.BeginEdit(grdPurchase.CurrentRow.Index, 1);
                     itemSearch = null;
                 }

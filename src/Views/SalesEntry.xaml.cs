@@ -581,9 +581,9 @@ namespace InventoryPlus.Views
             var frmItemsSearch = new ItemsSearch();
             frmItemsSearch.Refresh();
             frmItemsSearch.ShowDialog();
-            if (frmItemsSearch.SelectedItem > 0)
+            if (frmItemsSearch.SelectedItemId > 0)
             {
-                txtItemSearch.Text = Libra.Utility.Instance.ItemsColl.Where(s => s.Id == frmItemsSearch.SelectedItem).FirstOrDefault().name;
+                txtItemSearch.Text = Libra.Utility.Instance.ItemsColl.Where(s => s.Id == frmItemsSearch.SelectedItemId).FirstOrDefault().name;
                 frmItemsSearch = null;
             }
             txtItemSearch.SelectAll();
