@@ -32,8 +32,8 @@ namespace InventoryPlus.Views
         }
 
         /// <summary>
-        /// evnt trasps when loading stat
-        /// fetching Items groups list ,fill the default blank item groups under in combo box and Stock values in Stock values fill cmb
+        /// On load, a user with master entry rights gets the group list, the stock types (the first
+        /// one selected) and the Under combo: a blank entry, then every group name.
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -55,7 +55,7 @@ namespace InventoryPlus.Views
         }
 
         /// <summary>
-        /// properly to reference the viewmodel direct
+        /// The view model held in the DataContext.
         /// </summary>
         public ViewModel.ItemsGroupsViewModel Vm
         {
@@ -77,10 +77,8 @@ namespace InventoryPlus.Views
         }
 
         /// <summary>
-        /// checkes Check the Selected Group Item is null
-        /// Check the user is an valid user for deleting the item Groups
-        /// checks the item groups if it is Exist in Item
-        /// if there is no Error then delete record return the message save and finally Created Now
+        /// Deletes the selected group when the user is a contributor, no item is in the group and
+        /// the user confirms; a blank group is then put in the form.
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -111,10 +109,9 @@ namespace InventoryPlus.Views
         }
 
         /// <summary>
-        /// checks the Selected Group item an items whether is null 
-        /// checks the user validation if he is a valid user go forward
-        /// checks the selected Group item that is new Item to Create or Existing item Update return Message to save
-        /// whether it is new or created finally show the cretaed notifa
+        /// Saves the group when it has a stock type, the user is a contributor and no other group has
+        /// its name: a stored group (Id above zero) is updated, a new one is created and a blank group
+        /// then put in the form, each after the user confirms.
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>

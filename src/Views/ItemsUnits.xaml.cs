@@ -73,7 +73,7 @@ namespace InventoryPlus.Views
 
             if (Vm.SelectedUnitItem == null)
                 return;
-            // for secury purpose
+            // Only contributors may change units.
             if (!Utility.Instance.GrantAccess(InventoryPlus.Library.Utility.AccessRights.MasterEntryContributor))
             {
                 MessageBox.Show(MessageResources.User_access_Denied, MessageResources.Access_denied, MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -95,14 +95,14 @@ namespace InventoryPlus.Views
 
             if (Vm.SelectedUnitItem == null)
                 return;
-            // for secury purpose
+            // Only contributors may change units.
             if (!Utility.Instance.GrantAccess(InventoryPlus.Library.Utility.AccessRights.MasterEntryContributor))
             {
                 MessageBox.Show(MessageResources.User_access_Denied, MessageResources.Access_denied, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
 
-            // for new update we select from the List any we put new not selecting frmo the list
+            // A unit picked from the list is updated; otherwise a new unit is created.
             if ((Vm.SelectedUnitType != null && Vm.SelectedUnitType.Length > 0))
             {// for update factors
 
