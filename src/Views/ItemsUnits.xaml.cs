@@ -73,7 +73,7 @@ namespace InventoryPlus.Views
 
             if (Vm.SelectedUnitItem == null)
                 return;
-            // for secury purpose
+            // Only contributors may change units.
             if (!Utility.Instance.GrantAccess(InventoryPlus.Library.Utility.AccessRights.MasterEntryContributor))
             {
                 MessageBox.Show(MessageResources.User_access_Denied, MessageResources.Access_denied, MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -84,7 +84,7 @@ namespace InventoryPlus.Views
             if (MessageBox.Show(MessageResources.Do_you_want_to_delete_the_Unit + " " + Vm.SelectedUnitItem.type, MessageResources.Warning, MessageBoxButton.YesNo, MessageBoxImage.Hand, MessageBoxResult.No) == MessageBoxResult.No)
                 return;
 
-            Vm.SaveUnit(3); // 3 for delete
+            Vm.SaveUnit(ItemsGroupsViewModel.DBOperation.Delete);
             MessageBox.Show(MessageResources.Deleted_Sucessfully, MessageResources.Saved);
             CreateNewUnit();// just create a blank unit
 
@@ -95,21 +95,21 @@ namespace InventoryPlus.Views
 
             if (Vm.SelectedUnitItem == null)
                 return;
-            // for secury purpose
+            // Only contributors may change units.
             if (!Utility.Instance.GrantAccess(InventoryPlus.Library.Utility.AccessRights.MasterEntryContributor))
             {
                 MessageBox.Show(MessageResources.User_access_Denied, MessageResources.Access_denied, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
 
-            // for new update we select from the List any we put new not selecting frmo the list
+            // A unit picked from the list is updated; otherwise a new unit is created.
             if ((Vm.SelectedUnitType != null && Vm.SelectedUnitType.Length > 0))
             {// for update factors
 
                 if (MessageBox.Show(MessageResources.Do_you_want_to_Update_the_Unit + " " + Vm.SelectedUnitItem.type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                     return;
 
-                Vm.SaveUnit(2);// 2 for update unit 
+                Vm.SaveUnit(ItemsGroupsViewModel.DBOperation.Edit);
                 MessageBox.Show(MessageResources.Updated_Sucessfully, MessageResources.Saved);
                 CreateNewUnit();// just create a blank unit
 
@@ -133,7 +133,7 @@ namespace InventoryPlus.Views
                 if (MessageBox.Show(MessageResources.Do_you_want_to_Create_the_Unit + " " + Vm.SelectedUnitItem.type, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                     return;
 
-                Vm.SaveUnit(1);// 1 for create new unit 
+                Vm.SaveUnit(ItemsGroupsViewModel.DBOperation.Create);
                 MessageBox.Show(MessageResources.Added_Sucessfully, MessageResources.Saved);
                 CreateNewUnit();// just create a blank unit
 
