@@ -86,7 +86,7 @@ namespace InventoryPlus.ViewModel
             BackupDetails = DBHelper.Instance.DbConnection.GetList<Backup_details>().FirstOrDefault();
             var headsColl = DBHelper.Instance.DbConnection.GetList<Heads>().OrderBy(s => s.head).ToList();            
             BankAccountLedger = new List<Heads>();
-            BankAccountLedger.AddRange(headsColl.Where(s => s.Group_Id == 19));
+            BankAccountLedger.AddRange(headsColl.Where(s => s.Group_Id == Library.Utility.Instance.BankAccount));
             ExpenseLedger = new List<Heads>();
             ExpenseLedger.AddRange(headsColl.Where(s => s.Group_Id == 11));
             IncomeLedger = new List<Heads>();

@@ -289,7 +289,7 @@ namespace InventoryPlus.Views
                 foreach (var itmGrp in Library.Utility.Instance.ItemsGroups)
                 {
                     o.StockSummaryColl = new List<DataSet.Stock_List>();
-                    o.GetStockSummaryReportAllItems(Library.Utility.Instance.ItemsColl.Where(s => s.gpname == itmGrp.group_name).ToList(), itmGrp.stock_type == 2);
+                    o.GetStockSummaryReportAllItems(Library.Utility.Instance.ItemsColl.Where(s => s.gpname == itmGrp.group_name).ToList(), itmGrp.stock_type == (int)Library.Utility.StockType.Batch);
                     OpItemSummary.AddRange(o.StockSummaryColl);
                 }
 
