@@ -238,7 +238,6 @@ namespace InventoryPlus.Views
 
                 InventoryPlus.DBHelper.Instance.Close();
 
-                string oldFile = InventoryPlus.DBHelper.Instance.SqliteDBPath;
                 InventoryPlus.DBHelper.Instance.SqliteDBPath = txtFileName.Text;
 
                 var cn = InventoryPlus.DBHelper.Instance.DbConnection;
@@ -247,7 +246,7 @@ namespace InventoryPlus.Views
 
                 var HeadsOB = new List<Business.Entities.Entities.cashbook>();
                 
-                var incrementValue = Math.Round(Convert.ToDouble(ss.Count() / 3000.0), 1);
+                var incrementValue = Math.Round(ss.Count() / 3000.0, 1);
                 
                 var IncremrntPos = 0.0;
                 
@@ -270,7 +269,7 @@ namespace InventoryPlus.Views
 
                 if (HeadsOB.Count > 0)
                 {
-                    incrementValue = Math.Round(Convert.ToDouble(HeadsOB.Count() / 1000.0), 1);
+                    incrementValue = Math.Round(HeadsOB.Count() / 1000.0, 1);
                     
                     IncremrntPos = 0.0;
                     foreach (var ob in HeadsOB)
@@ -382,7 +381,7 @@ namespace InventoryPlus.Views
 
                 var ss = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Heads>("where Group_Id not in (5,6,42) ").ToList();
                 var HeadsOB = new List<Business.Entities.Entities.cashbook>();
-                var incrementValue = Math.Round(Convert.ToDouble(ss.Count() / 5000.0), 1);
+                var incrementValue = Math.Round(ss.Count() / 5000.0, 1);
                 var IncremrntPos = 0.0;
                 foreach (var s in ss)
                 {
@@ -399,11 +398,10 @@ namespace InventoryPlus.Views
                 Library.Utility.Instance.LoadDefaults();
                 Library.Utility.Instance.UpdateFinancialYear();
                 UpdateCompanyProgress(55);
-                cn = null;
                 cn = InventoryPlus.DBHelper.Instance.DbConnection;
                 if (HeadsOB.Count > 0)
                 {
-                    incrementValue = Math.Round(Convert.ToDouble(HeadsOB.Count() / 4500.0), 1);
+                    incrementValue = Math.Round(HeadsOB.Count() / 4500.0, 1);
 
                     foreach (var ob in HeadsOB)
                     {
