@@ -90,9 +90,7 @@ namespace InventoryPlus
             // the domain-level handler above can only log, because that event cannot stop
             // termination.
             e.Handled = true;
-            Exception exception = e.Exception;
-
-            HandleUnhandledException(exception);
+            HandleUnhandledException(e.Exception);
         }
 
         /// <summary>
@@ -121,9 +119,7 @@ namespace InventoryPlus
     
             TaskbarIcon ti = new TaskbarIcon();
 
-            Uri uri2 = new Uri("pack://application:,,,/Images/InventoryPlus.ico");
-
-            System.IO.Stream stream = Application.GetResourceStream(uri2).Stream;
+            System.IO.Stream stream = Application.GetResourceStream(new Uri("pack://application:,,,/Images/InventoryPlus.ico")).Stream;
 
             ti.Icon = new System.Drawing.Icon(stream);            
             ti.ToolTipText = "There was an critical issue in InventoryPlus system, click here to report it";

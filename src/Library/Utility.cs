@@ -103,7 +103,7 @@ namespace InventoryPlus.Library
         /// Splits the string again on every read, so each caller gets a fresh array of six ids held
         /// as strings, not longs.
         /// </summary>
-        public string[] LedgerExtractonFromTransactions { get { string str = "5,6,14,19,20,42"; return str.Split(','); } }
+        public string[] LedgerExtractonFromTransactions { get { return "5,6,14,19,20,42".Split(','); } }
 
         /// <summary>
         /// Set only by UpdateFinancialYear among the shown code, always to a date with no time part
@@ -566,7 +566,6 @@ namespace InventoryPlus.Library
                         ObjZip.Password = "BACKUP_ZIP_PASSWORD";
                         ObjZip.Entries.Add(DBHelper.Instance.SqliteDBPath);
                         ObjZip.Close();
-                        ObjZip = null;
                     }
                     else
                         System.IO.File.Copy(DBHelper.Instance.SqliteDBPath, sFileName, true);

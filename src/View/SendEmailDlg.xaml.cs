@@ -129,11 +129,10 @@ namespace InventoryPlus.View
         private void Button_Click_Attachment_Delete(object sender, RoutedEventArgs e)
         {
             var btn = sender as Button;
-            string path = ((Button)sender).Tag.ToString();
+            string path = btn.Tag.ToString();
             if (btn.Tag.ToString() == "")
             {
-                string msg = "Logs can not be deleted..";
-                MessageBox.Show(msg, "Message");
+                MessageBox.Show("Logs can not be deleted..", "Message");
                 return;
             }
             if (MessageBox.Show("Do you want to delete the Attachment?  : " + btn.CommandParameter.ToString(), "Warning", MessageBoxButton.YesNo, MessageBoxImage.Hand, MessageBoxResult.No) == MessageBoxResult.No)

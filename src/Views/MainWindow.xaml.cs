@@ -109,7 +109,6 @@ namespace InventoryPlus
                 Vm.AutoBackgroundBackup();
                 ValidateMenu();
             }
-            sender = null;
         }
       
         public void ValidateMenu()
@@ -195,12 +194,11 @@ namespace InventoryPlus
                     return false;
                 }
                 System.IO.File.Copy(currentDir + @"\data\" + templateCompanyFile, FilName);
-                string file = FilName;
                 DateTime finYearStartDate = DateTime.Now.Month >= 4 ? new DateTime(DateTime.Now.Year, 4, 1) : new DateTime(DateTime.Now.Year - 1, 4, 1);
                 var d = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 string version = String.Format("{0}.{1}.{2}.{3}",d.Major,d.Minor,d.Build,d.Revision);
                 DBHelper.Instance.Close();
-                DBHelper.Instance.SqliteDBPath = file;
+                DBHelper.Instance.SqliteDBPath = FilName;
                 Vm.UpdateNewCompanyDetails(finYearStartDate,version);
                 Vm.AddCompany(FilName);
                 LoadCompany();
@@ -299,7 +297,6 @@ namespace InventoryPlus
             {
                 System.Windows.MessageBox.Show(LocalResources.MessageResources.Selected_company_doest_not_exist + " : " + RecentCompanny.CompanyName + Environment.NewLine + "Path : " + RecentCompanny.Path, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
-            RecentCompanny = null;
         }
 
         private void mnuAccountLedger_Click(object sender, RoutedEventArgs e)

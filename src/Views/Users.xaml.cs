@@ -173,8 +173,7 @@ namespace InventoryPlus.Views
             if (MessageBox.Show(MessageResources.Do_you_want_to_Save, MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
-            bool lb = Vm.UpdatePassword(Vm.SelectedItem.Id, txtCnfPassword.Password);
-            if (lb)
+            if (Vm.UpdatePassword(Vm.SelectedItem.Id, txtCnfPassword.Password))
             {
                 IAuthenticationService ss = new AuthenticationService();
                 ss.ResetUsers();
