@@ -135,7 +135,7 @@ namespace InventoryPlus.ViewModel
                 }
             };
         }
-        public void SaveBackupDeatils()
+        public void SaveBackupDetails()
         {
             var con = DBHelper.Instance.DbConnection;
             using (var tran = con.BeginTransaction())

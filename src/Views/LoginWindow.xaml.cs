@@ -107,7 +107,7 @@ namespace InventoryPlus.Views
             }
         }
 
-        private void btnExist_Click(object sender, RoutedEventArgs e)
+        private void btnExit_Click(object sender, RoutedEventArgs e)
         {
             // if not login exit the application but when logingout the authetication can be empty so use the  !customPrincipal.Identity.IsAuthenticated to exit
             CustomPrincipal customPrincipal = Thread.CurrentPrincipal as CustomPrincipal;

@@ -223,14 +223,14 @@ namespace InventoryPlus
 
         private void btnItemGroupDetails_Click(object sender, RoutedEventArgs e)
         {
-            ItemsGroups dlgItemsDdetails = new ItemsGroups();
-            dlgItemsDdetails.ShowDialog();
+            ItemsGroups dlg = new ItemsGroups();
+            dlg.ShowDialog();
         }
 
         private void btnUnitTypeDetails_Click(object sender, RoutedEventArgs e)
         {
-            ItemsUnits dlgItemsDdetails = new ItemsUnits();
-            dlgItemsDdetails.ShowDialog();
+            ItemsUnits dlg = new ItemsUnits();
+            dlg.ShowDialog();
         }
 
         private void mnuTrader_Click(object sender, RoutedEventArgs e)
@@ -306,7 +306,7 @@ namespace InventoryPlus
             dlg.ShowDialog();
         }
 
-        private void mnuExist_Click(object sender, RoutedEventArgs e)
+        private void mnuExit_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Application.Current.Shutdown();
         }

@@ -72,7 +72,7 @@ namespace InventoryPlus.Views
             string size = GetSpaceInString(f.Length);
             lblLocation.Text = DBHelper.Instance.SqliteDBPath;
             lblCreated.Content = f.CreationTime.ToString("yyyy-MM-dd hh:mm:ss tt");
-            lblAccessed.Content = f.LastWriteTime.ToString("yyyy-MM-dd hh:mm:ss tt");
+            lblModified.Content = f.LastWriteTime.ToString("yyyy-MM-dd hh:mm:ss tt");
             lblSize.Content = size;
 
 
@@ -118,7 +118,7 @@ namespace InventoryPlus.Views
 
         }
 
-        private void txtCompanyDetailsSave_Click(object sender, RoutedEventArgs e)
+        private void btnCompanyDetailsSave_Click(object sender, RoutedEventArgs e)
         {
 
             if (MessageBox.Show(LocalResources.MessageResources.Do_you_want_to_Save+" - "+ Vm.Company.name, LocalResources.MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
@@ -148,7 +148,7 @@ namespace InventoryPlus.Views
             MessageBox.Show(LocalResources.MessageResources.Updated_Sucessfully, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Question);
         }
 
-        private void txtDefaultDetailsSave_Click(object sender, RoutedEventArgs e)
+        private void btnDefaultDetailsSave_Click(object sender, RoutedEventArgs e)
         {
 
             if (MessageBox.Show(LocalResources.MessageResources.Do_you_want_to_Save, LocalResources.MessageResources.Message, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
@@ -202,7 +202,7 @@ namespace InventoryPlus.Views
             if (rbtneveryTwoWeek.IsChecked == true && rbtneveryTwoWeek.IsChecked != null)
                 Vm.BackupDetails.Frequency = 2F;
 
-            Vm.SaveBackupDeatils();
+            Vm.SaveBackupDetails();
             MessageBox.Show(LocalResources.MessageResources.Updated_Sucessfully, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Question);
         }
 

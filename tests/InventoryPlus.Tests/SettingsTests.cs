@@ -30,7 +30,7 @@ namespace InventoryPlus.Tests
             vm.SaveDefaults();
             vm.BackupDetails.Frequency = 2F;
             vm.BackupDetails.compresebackup = true;
-            vm.SaveBackupDeatils();
+            vm.SaveBackupDetails();
             vm.Company.Period = new DateTime(2027, 1, 1);
             vm.SaveFinancialYear();
 
