@@ -242,19 +242,19 @@ namespace InventoryPlus.Views
 
                 var cn = InventoryPlus.DBHelper.Instance.DbConnection;
 
-                var ss = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Heads>("where Group_Id not in (5,6,42) ").ToList();
+                var heads = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Heads>("where Group_Id not in (5,6,42) ").ToList();
 
                 var HeadsOB = new List<Business.Entities.Entities.cashbook>();
                 
-                var incrementValue = Math.Round(ss.Count() / 3000.0, 1);
+                var incrementValue = Math.Round(heads.Count() / 3000.0, 1);
                 
-                var IncremrntPos = 0.0;
+                var progress = 0.0;
                 
-                foreach (var s in ss)
+                foreach (var s in heads)
                 {
 
-                    IncremrntPos += incrementValue;
-                    NewCompanyProgress(IncremrntPos);
+                    progress += incrementValue;
+                    NewCompanyProgress(progress);
 
                     
                     var cb = InventoryPlus.Helpers.ValuePlusFunc.getLedgerBalance(s);
@@ -271,32 +271,32 @@ namespace InventoryPlus.Views
                 {
                     incrementValue = Math.Round(HeadsOB.Count() / 1000.0, 1);
                     
-                    IncremrntPos = 0.0;
+                    progress = 0.0;
                     foreach (var ob in HeadsOB)
                     {
-                        IncremrntPos += incrementValue;
-                        NewCompanyProgress(IncremrntPos);
+                        progress += incrementValue;
+                        NewCompanyProgress(progress);
                         cn.Execute("update Heads set ob= @ob,obtype= @obtype where Id=@id", new { ob = ob.balance, obtype = ob.type, id = ob.Head_Id });
                     }
                 }
 
                 NewCompanyProgress(40);
                 
-                var o = new ViewModel.StockbookViewModel();
+                var stockbook = new ViewModel.StockbookViewModel();
                 var OpItemSummary = new List<DataSet.Stock_List>();
                 
                 foreach (var itmGrp in Library.Utility.Instance.ItemsGroups)
                 {
-                    o.StockSummaryColl = new List<DataSet.Stock_List>();
-                    o.GetStockSummaryReportAllItems(Library.Utility.Instance.ItemsColl.Where(s => s.gpname == itmGrp.group_name).ToList(), itmGrp.stock_type == (int)Library.Utility.StockType.Batch);
-                    OpItemSummary.AddRange(o.StockSummaryColl);
+                    stockbook.StockSummaryColl = new List<DataSet.Stock_List>();
+                    stockbook.GetStockSummaryReportAllItems(Library.Utility.Instance.ItemsColl.Where(s => s.gpname == itmGrp.group_name).ToList(), itmGrp.stock_type == (int)Library.Utility.StockType.Batch);
+                    OpItemSummary.AddRange(stockbook.StockSummaryColl);
                 }
 
               
                 NewCompanyProgress(60);
 
                 
-                var items = o.ConvertToInvoice(OpItemSummary);
+                var items = stockbook.ConvertToInvoice(OpItemSummary);
                 
                 NewCompanyProgress(70);
                 var bills = items.Where(s => s.bill_dt != null).ToList();
@@ -304,11 +304,11 @@ namespace InventoryPlus.Views
                 foreach (var s in bills)
                 {
                     string billNo = s.bill_no == null ? null : s.bill_no.Replace("'", "''");
-                    var xs = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Purchase_invoice>("where Item_Id=@Item_Id and bill_no='" + billNo + "' and date(bill_dt) = date('" + s.bill_dt.Value.ConvertToDbStringDateOnly() + "') ", new { s.Item_Id }).FirstOrDefault();
-                    if (xs != null)//supllier available in customer table
+                    var purchase = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Purchase_invoice>("where Item_Id=@Item_Id and bill_no='" + billNo + "' and date(bill_dt) = date('" + s.bill_dt.Value.ConvertToDbStringDateOnly() + "') ", new { s.Item_Id }).FirstOrDefault();
+                    if (purchase != null)//supllier available in customer table
                     {
-                        s.expire_dt = xs.expire_dt != null ? xs.expire_dt.Value : (DateTime?)null;
-                        s.Head_Id = xs.Head_Id;
+                        s.expire_dt = purchase.expire_dt != null ? purchase.expire_dt.Value : (DateTime?)null;
+                        s.Head_Id = purchase.Head_Id;
                     }
                 }
                 
@@ -379,14 +379,14 @@ namespace InventoryPlus.Views
 
                 UpdateCompanyProgress(5);
 
-                var ss = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Heads>("where Group_Id not in (5,6,42) ").ToList();
+                var heads = InventoryPlus.DBHelper.Instance.DbConnection.GetList<Business.Entities.Entities.Heads>("where Group_Id not in (5,6,42) ").ToList();
                 var HeadsOB = new List<Business.Entities.Entities.cashbook>();
-                var incrementValue = Math.Round(ss.Count() / 5000.0, 1);
-                var IncremrntPos = 0.0;
-                foreach (var s in ss)
+                var incrementValue = Math.Round(heads.Count() / 5000.0, 1);
+                var progress = 0.0;
+                foreach (var s in heads)
                 {
-                    IncremrntPos += incrementValue;
-                    UpdateCompanyProgress(IncremrntPos);
+                    progress += incrementValue;
+                    UpdateCompanyProgress(progress);
                     var cb = InventoryPlus.Helpers.ValuePlusFunc.getLedgerBalance(s);
 
                     HeadsOB.Add(cb);
@@ -432,14 +432,14 @@ namespace InventoryPlus.Views
 
         private void NewCompanyProgress(double i)
         {
-            Action emptyDelegate = () => SetProgressNewCompany(i);
-            ProgressBarNew.Dispatcher.BeginInvoke(emptyDelegate);
+            Action setProgress = () => SetProgressNewCompany(i);
+            ProgressBarNew.Dispatcher.BeginInvoke(setProgress);
         }
 
         private void UpdateCompanyProgress(double i)
         {
-            Action emptyDelegate = () => SetProgressUpdateCompany(i);
-            ProgressBarUpdate.Dispatcher.BeginInvoke(emptyDelegate);
+            Action setProgress = () => SetProgressUpdateCompany(i);
+            ProgressBarUpdate.Dispatcher.BeginInvoke(setProgress);
         }
 
         private void SetProgressNewCompany(double i)
