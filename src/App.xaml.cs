@@ -117,15 +117,15 @@ namespace InventoryPlus
             }
 
     
-            TaskbarIcon ti = new TaskbarIcon();
+            TaskbarIcon trayIcon = new TaskbarIcon();
 
             System.IO.Stream stream = Application.GetResourceStream(new Uri("pack://application:,,,/Images/InventoryPlus.ico")).Stream;
 
-            ti.Icon = new System.Drawing.Icon(stream);            
-            ti.ToolTipText = "There was an critical issue in InventoryPlus system, click here to report it";
-            ti.ShowBalloonTip("Submit Issue", ti.ToolTipText, BalloonIcon.Error);
+            trayIcon.Icon = new System.Drawing.Icon(stream);            
+            trayIcon.ToolTipText = "There was an critical issue in InventoryPlus system, click here to report it";
+            trayIcon.ShowBalloonTip("Submit Issue", trayIcon.ToolTipText, BalloonIcon.Error);
             // Clicking the balloon opens the email dialog modally so the user can send the report.
-            ti.TrayBalloonTipClicked += (senderTP, eTp) =>
+            trayIcon.TrayBalloonTipClicked += (senderTP, eTp) =>
             {
                 SendEmailDlg aSendEmailDlg = new SendEmailDlg();
                 aSendEmailDlg.ShowDialog();

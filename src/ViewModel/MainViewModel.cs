@@ -140,18 +140,18 @@ namespace InventoryPlus.ViewModel
                 RecentCompanniesColl.ForEach(s => s.IsDefaultCompany = false);
 
                 //Pick the company from sqlite
-                var CompanyObj = Dapper.SimpleCRUD.GetList<company>(DBHelper.Instance.DbConnection).FirstOrDefault();
+                var companyRow = Dapper.SimpleCRUD.GetList<company>(DBHelper.Instance.DbConnection).FirstOrDefault();
 
                 // Hidden companies are not added to the recent list
-                if (CompanyObj.hide_Company == null || !CompanyObj.hide_Company.Value)
+                if (companyRow.hide_Company == null || !companyRow.hide_Company.Value)
                 {
-                    RecentCompannies CompanyObject = new RecentCompannies();
-                    CompanyObject.CompanyName = CompanyObj.name;
-                    CompanyObject.Path = file;
-                    CompanyObject.IsDefaultCompany = CompanyObj.IsStartupCompany.HasValue ? CompanyObj.IsStartupCompany.Value : false;
-                    CompanyObject.LastAccessed = CompanyObj.last_date_of_entry.Value;
-                    CompanyObject.FinancialYear = CompanyObj.Period.Year.ToString() + "-" + CompanyObj.Period.AddYears(1).AddDays(-1).Year.ToString();
-                    RecentCompanniesColl.Add(CompanyObject);
+                    RecentCompannies recentCompany = new RecentCompannies();
+                    recentCompany.CompanyName = companyRow.name;
+                    recentCompany.Path = file;
+                    recentCompany.IsDefaultCompany = companyRow.IsStartupCompany.HasValue ? companyRow.IsStartupCompany.Value : false;
+                    recentCompany.LastAccessed = companyRow.last_date_of_entry.Value;
+                    recentCompany.FinancialYear = companyRow.Period.Year.ToString() + "-" + companyRow.Period.AddYears(1).AddDays(-1).Year.ToString();
+                    RecentCompanniesColl.Add(recentCompany);
 
                     // Update the collection to sort the company recently accessed
                     RecentCompanniesColl = RecentCompanniesColl.OrderByDescending(s => s.LastAccessed).ToList().ToObservableCollection();

@@ -176,14 +176,14 @@ namespace InventoryPlus
             dlg.Title = LocalResources.MessageResources.Enter_Inventoryplus_file_name;
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string FilName = Path.GetFileNameWithoutExtension(dlg.FileName);
-                if (FilName.IndexOf("'") >= 0 || FilName.IndexOf(".") >= 0)
+                string fileName = Path.GetFileNameWithoutExtension(dlg.FileName);
+                if (fileName.IndexOf("'") >= 0 || fileName.IndexOf(".") >= 0)
                 {
                     System.Windows.MessageBox.Show(LocalResources.MessageResources.Do_not_enter_special_charector, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return false;
                 }
-                FilName = Path.GetDirectoryName(dlg.FileName) + @"\" + FilName + ".ims";
-                if (System.IO.File.Exists(FilName))
+                fileName = Path.GetDirectoryName(dlg.FileName) + @"\" + fileName + ".ims";
+                if (System.IO.File.Exists(fileName))
                 {
                     System.Windows.MessageBox.Show(LocalResources.MessageResources.File_Exist, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return false;
@@ -193,14 +193,14 @@ namespace InventoryPlus
                     System.Windows.MessageBox.Show(LocalResources.MessageResources.InventoryPlus_initiation_file_does_not_exist_contact_vendor, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return false;
                 }
-                System.IO.File.Copy(currentDir + @"\data\" + templateCompanyFile, FilName);
+                System.IO.File.Copy(currentDir + @"\data\" + templateCompanyFile, fileName);
                 DateTime finYearStartDate = DateTime.Now.Month >= 4 ? new DateTime(DateTime.Now.Year, 4, 1) : new DateTime(DateTime.Now.Year - 1, 4, 1);
                 var d = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 string version = String.Format("{0}.{1}.{2}.{3}",d.Major,d.Minor,d.Build,d.Revision);
                 DBHelper.Instance.Close();
-                DBHelper.Instance.SqliteDBPath = FilName;
+                DBHelper.Instance.SqliteDBPath = fileName;
                 Vm.UpdateNewCompanyDetails(finYearStartDate,version);
-                Vm.AddCompany(FilName);
+                Vm.AddCompany(fileName);
                 LoadCompany();
                 return true;
             }

@@ -38,8 +38,8 @@ namespace InventoryPlus.Views
             Vm.SelectedItem = new Users() { LocalCulture = "en-US" };
             Vm.onLoad();
             txtName.Focus();
-            IAuthenticationService ss = new AuthenticationService();
-            ss.ResetUsers();
+            IAuthenticationService authenticationService = new AuthenticationService();
+            authenticationService.ResetUsers();
         }
         private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
@@ -175,8 +175,8 @@ namespace InventoryPlus.Views
 
             if (Vm.UpdatePassword(Vm.SelectedItem.Id, txtCnfPassword.Password))
             {
-                IAuthenticationService ss = new AuthenticationService();
-                ss.ResetUsers();
+                IAuthenticationService authenticationService = new AuthenticationService();
+                authenticationService.ResetUsers();
                 MessageBox.Show(MessageResources.Password_changed_sucessfully, MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 Close();
             }
