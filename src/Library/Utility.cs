@@ -68,8 +68,8 @@ namespace InventoryPlus.Library
         #region groundwork account
 
         /// <summary>
-        /// Fixed ledger account ids returned as constants, so code can refer to these accounts by
-        /// id without a lookup.
+        /// Fixed ids of account groups (Heads_groups.Id, compared with Heads.Group_Id) returned as
+        /// constants, so code can refer to these groups by id without a lookup.
         /// </summary>
         public long TradeCreditor { get { return 44; } }
 
@@ -83,7 +83,7 @@ namespace InventoryPlus.Library
 
         #endregion groundwork account
 
-        #region What is for
+        #region transaction types
 
         /// <summary>
         /// Single-letter codes that tell transaction kinds apart; note that purchase return is "R"
@@ -97,7 +97,7 @@ namespace InventoryPlus.Library
 
         public string SaleReturnType { get { return "C"; } }
 
-        #endregion What is for
+        #endregion transaction types
 
         /// <summary>
         /// Splits the string again on every read, so each caller gets a fresh array of six ids held

@@ -21,7 +21,7 @@ namespace InventoryPlus
 {
     public partial class MainWindow : RibbonWindow
     {
-        #region Constractor
+        #region Constructor
         public MainWindow()
         {
             InitializeComponent();

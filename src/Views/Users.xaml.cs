@@ -1,5 +1,6 @@
 using System;
-using System.Linq;using System.Windows.Controls;
+using System.Linq;
+using System.Windows.Controls;
 using System.Windows;
 using InventoryPlus.Library;
 using InventoryPlus.ViewModel;
@@ -14,7 +15,8 @@ namespace InventoryPlus.Views
     /// Interaction logic for Users.xaml
     /// </summary>
     public partial class frmUsers : Window
-    {       public frmUsers()
+    {
+        public frmUsers()
         {
             InitializeComponent();
             Loaded += new RoutedEventHandler(frmUsers_Loaded);
@@ -132,7 +134,8 @@ namespace InventoryPlus.Views
     /// Interaction logic for UsersPasswordChange.xaml
     /// </summary>
     public partial class UsersPasswordChange : Window
-    {        public UsersPasswordChange()
+    {
+        public UsersPasswordChange()
         {
             InitializeComponent();
             Loaded += new RoutedEventHandler(UsersPasswordChange_Loaded);
