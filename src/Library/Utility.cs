@@ -68,8 +68,8 @@ namespace InventoryPlus.Library
         #region groundwork account
 
         /// <summary>
-        /// Fixed ledger account ids returned as constants, so code can refer to these accounts by
-        /// id without a lookup.
+        /// Fixed ids of account groups (Heads_groups.Id, compared with Heads.Group_Id) returned as
+        /// constants, so code can refer to these groups by id without a lookup.
         /// </summary>
         public long TradeCreditor { get { return 44; } }
 
@@ -83,7 +83,7 @@ namespace InventoryPlus.Library
 
         #endregion groundwork account
 
-        #region What is for
+        #region transaction types
 
         /// <summary>
         /// Single-letter codes that tell transaction kinds apart; note that purchase return is "R"
@@ -97,13 +97,13 @@ namespace InventoryPlus.Library
 
         public string SaleReturnType { get { return "C"; } }
 
-        #endregion What is for
+        #endregion transaction types
 
         /// <summary>
         /// Splits the string again on every read, so each caller gets a fresh array of six ids held
         /// as strings, not longs.
         /// </summary>
-        public string[] LedgerExtractonFromTransactions { get { string str = "5,6,14,19,20,42"; return str.Split(','); } }
+        public string[] LedgerExtractonFromTransactions { get { return "5,6,14,19,20,42".Split(','); } }
 
         /// <summary>
         /// Set only by UpdateFinancialYear among the shown code, always to a date with no time part
@@ -566,7 +566,6 @@ namespace InventoryPlus.Library
                         ObjZip.Password = "BACKUP_ZIP_PASSWORD";
                         ObjZip.Entries.Add(DBHelper.Instance.SqliteDBPath);
                         ObjZip.Close();
-                        ObjZip = null;
                     }
                     else
                         System.IO.File.Copy(DBHelper.Instance.SqliteDBPath, sFileName, true);

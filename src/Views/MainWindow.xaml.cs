@@ -21,7 +21,7 @@ namespace InventoryPlus
 {
     public partial class MainWindow : RibbonWindow
     {
-        #region Constractor
+        #region Constructor
         public MainWindow()
         {
             InitializeComponent();
@@ -109,7 +109,6 @@ namespace InventoryPlus
                 Vm.AutoBackgroundBackup();
                 ValidateMenu();
             }
-            sender = null;
         }
       
         public void ValidateMenu()
@@ -177,14 +176,14 @@ namespace InventoryPlus
             dlg.Title = LocalResources.MessageResources.Enter_Inventoryplus_file_name;
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string FilName = Path.GetFileNameWithoutExtension(dlg.FileName);
-                if (FilName.IndexOf("'") >= 0 || FilName.IndexOf(".") >= 0)
+                string fileName = Path.GetFileNameWithoutExtension(dlg.FileName);
+                if (fileName.IndexOf("'") >= 0 || fileName.IndexOf(".") >= 0)
                 {
                     System.Windows.MessageBox.Show(LocalResources.MessageResources.Do_not_enter_special_charector, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return false;
                 }
-                FilName = Path.GetDirectoryName(dlg.FileName) + @"\" + FilName + ".ims";
-                if (System.IO.File.Exists(FilName))
+                fileName = Path.GetDirectoryName(dlg.FileName) + @"\" + fileName + ".ims";
+                if (System.IO.File.Exists(fileName))
                 {
                     System.Windows.MessageBox.Show(LocalResources.MessageResources.File_Exist, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return false;
@@ -194,15 +193,14 @@ namespace InventoryPlus
                     System.Windows.MessageBox.Show(LocalResources.MessageResources.InventoryPlus_initiation_file_does_not_exist_contact_vendor, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return false;
                 }
-                System.IO.File.Copy(currentDir + @"\data\" + templateCompanyFile, FilName);
-                string file = FilName;
+                System.IO.File.Copy(currentDir + @"\data\" + templateCompanyFile, fileName);
                 DateTime finYearStartDate = DateTime.Now.Month >= 4 ? new DateTime(DateTime.Now.Year, 4, 1) : new DateTime(DateTime.Now.Year - 1, 4, 1);
                 var d = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 string version = String.Format("{0}.{1}.{2}.{3}",d.Major,d.Minor,d.Build,d.Revision);
                 DBHelper.Instance.Close();
-                DBHelper.Instance.SqliteDBPath = file;
+                DBHelper.Instance.SqliteDBPath = fileName;
                 Vm.UpdateNewCompanyDetails(finYearStartDate,version);
-                Vm.AddCompany(FilName);
+                Vm.AddCompany(fileName);
                 LoadCompany();
                 return true;
             }
@@ -225,14 +223,14 @@ namespace InventoryPlus
 
         private void btnItemGroupDetails_Click(object sender, RoutedEventArgs e)
         {
-            ItemsGroups dlgItemsDdetails = new ItemsGroups();
-            dlgItemsDdetails.ShowDialog();
+            ItemsGroups dlg = new ItemsGroups();
+            dlg.ShowDialog();
         }
 
         private void btnUnitTypeDetails_Click(object sender, RoutedEventArgs e)
         {
-            ItemsUnits dlgItemsDdetails = new ItemsUnits();
-            dlgItemsDdetails.ShowDialog();
+            ItemsUnits dlg = new ItemsUnits();
+            dlg.ShowDialog();
         }
 
         private void mnuTrader_Click(object sender, RoutedEventArgs e)
@@ -299,7 +297,6 @@ namespace InventoryPlus
             {
                 System.Windows.MessageBox.Show(LocalResources.MessageResources.Selected_company_doest_not_exist + " : " + RecentCompanny.CompanyName + Environment.NewLine + "Path : " + RecentCompanny.Path, LocalResources.MessageResources.Message, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
-            RecentCompanny = null;
         }
 
         private void mnuAccountLedger_Click(object sender, RoutedEventArgs e)
@@ -309,7 +306,7 @@ namespace InventoryPlus
             dlg.ShowDialog();
         }
 
-        private void mnuExist_Click(object sender, RoutedEventArgs e)
+        private void mnuExit_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Application.Current.Shutdown();
         }
