@@ -130,7 +130,7 @@ namespace InventoryPlus.View
         {
             var btn = sender as Button;
             string path = btn.Tag.ToString();
-            if (btn.Tag.ToString() == "")
+            if (path == "")
             {
                 MessageBox.Show("Logs can not be deleted..", "Message");
                 return;
